@@ -2356,10 +2356,10 @@ namespace _CommonInfo
 				        Helper.Logger.Log("Microsoft 365 is not installed.");
 				        if (isOfficePriorTo2019Installed)
 				        {
-					        if(!(Helper.Ask(ConfigTexts.IDS_OFFICE_PRIOR_TO_2019, "", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)) IsCanceled = true;
+					        if(!(Helper.Show(ConfigTexts.IDS_OFFICE_PRIOR_TO_2019, "", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)) IsCanceled = true;
 				        }
 			        }
-			        if(isOfficeWithoutAccess && !(Helper.Ask(ConfigTexts.IDS_OFFICE_WITHOUT_ACCESS, "", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)) IsCanceled = true;
+			        if(isOfficeWithoutAccess && !(Helper.Show(ConfigTexts.IDS_OFFICE_WITHOUT_ACCESS, "", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)) IsCanceled = true;
 		        }
 		        else
 		        {
@@ -3578,7 +3578,7 @@ namespace _CommonInfo
 	        public List<string> GetDriveInfo()
 	        {
 		        // Get System Drive
-		        systemDrive	= System.IO.Path.GetPathRoot(Environment.SystemDirectory).ToUpper();
+		        systemDrive	= System.IO.Path.GetPathRoot(Environment.SystemDirectory + "/").ToUpper();
 
 		        string[] logicalDrives = System.IO.Directory.GetLogicalDrives();
 		        string sDrive;
