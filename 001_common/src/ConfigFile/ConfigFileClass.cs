@@ -10,8 +10,8 @@ namespace _ConfigFile
 {
     public class ConfigFileClass
     {
-        public enum InstallationType { programs, programPatch, standalone, unknown };
-        public enum StandaloneType { singleFile, cd, independent, unknown, singleFileLight};
+        public enum InstallationType { programs, programPatch, standalone, unknown, StandaloneGuiOnly, ibtReadyToUse, databaseupdate, SQLInstance, FORCE_DOWNGRADE, PHASEOUT, REGISTRY_ONLY };
+        public enum StandaloneType { singleFile, cd, independent, unknown, singleFileLight, full, CASEBasic, CASEExplorer, dongle, stdBacStack, stOPPort, SQLInstance};
         public enum KindOfVerboseMode { verbose, passive, quiet };
 
         public int majorVersion;

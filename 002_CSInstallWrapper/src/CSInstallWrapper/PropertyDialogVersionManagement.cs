@@ -124,7 +124,7 @@ namespace _CSInstallWrapper
                     sVer = w.cfg.sPackageVersion;
                     string sRegRoot = System.IO.Path.Combine("Software\\Talnodor\\CASE\\_CASE-Package", sVer);
                     sVersionName = sVer;
-                    RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HklmSoftware, sRegRoot, "Name", out sVersionName);
+                    RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sRegRoot, "Name", out sVersionName);
                     if (sVersionName == null || sVersionName.Length <= 0)
                         sVersionName = sVer;
                     
@@ -155,7 +155,7 @@ namespace _CSInstallWrapper
                         label.Top = 5;
                         string sRegRoot = System.IO.Path.Combine("Software\\Talnodor\\CASE\\_CASE-Package", sVer);
                         sVersionName = sVer;
-                        RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HklmSoftware, sRegRoot, "Name", out sVersionName);
+                        RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sRegRoot, "Name", out sVersionName);
                         if (sVersionName == null || sVersionName.Length <= 0)
                             sVersionName = sVer;
 
@@ -205,7 +205,7 @@ namespace _CSInstallWrapper
 					label.Top = 5;
                     string sRegRoot = System.IO.Path.Combine("Software\\Talnodor\\CASE\\_CASE-Package", sVer);
                     sVersionName = sVer;
-                    RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HklmSoftware, sRegRoot, "Name", out sVersionName);
+                    RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sRegRoot, "Name", out sVersionName);
                     if (sVersionName == null || sVersionName.Length <= 0)
                         sVersionName = sVer;
 

@@ -388,7 +388,7 @@ namespace _CSInstallWrapper
 				// set access rights for the company folder
 				// set write access for user group
 				try {
-                    if (w.cfg.installationType == ConfigFileClass.InstallationType.Standalone) {
+                    if (w.cfg.installationType == ConfigFileClass.InstallationType.standalone) {
                         string sFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
                         if (sFolder != null && sFolder.Length > 0 && Directory.Exists(sFolder)) {
                             sFolder = Path.Combine(sFolder, "Talnodor");
@@ -419,7 +419,7 @@ namespace _CSInstallWrapper
 
                 // ASP.NET 4 registration if necessary
                 try {
-                    if (w.cfg.installationType == ConfigFileClass.InstallationType.Standalone) {
+                    if (w.cfg.installationType == ConfigFileClass.InstallationType.standalone) {
                         string sFrameworkFolder = System.Runtime.InteropServices.RuntimeEnvironment.GetRuntimeDirectory();
                         char[] charsToTrim = { '\\', '/' };
                         sFrameworkFolder = sFrameworkFolder.TrimEnd(charsToTrim);
@@ -512,14 +512,14 @@ namespace _CSInstallWrapper
                                                 string keyname = skey + @"\" + sSubKey;
 
 
-                                                Microsoft.Win32.RegistryKey rkParent = _HelperDll.RegistryFunctions.GetRegKey(_HelperDll.RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, skey, true);
+                                                Microsoft.Win32.RegistryKey rkParent = _HelperDll.RegistryFunctions.GetRegKey(_HelperDll.RegistryFunctions.Regkind.LocalMachine, skey, true);
                                                 if (rkParent != null) {
-                                                    Microsoft.Win32.RegistryKey rk = _HelperDll.RegistryFunctions.GetRegKey(_HelperDll.RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, keyname, true);
+                                                    Microsoft.Win32.RegistryKey rk = _HelperDll.RegistryFunctions.GetRegKey(_HelperDll.RegistryFunctions.Regkind.LocalMachine, keyname, true);
                                                     if (rk == null) {
                                                         rkParent.CreateSubKey(sSubKey);
                                                     }
                                                 }
-                                                _HelperDll.RegistryFunctions.SetRegVal(_HelperDll.RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, keyname, "Path", sFolder);
+                                                _HelperDll.RegistryFunctions.SetRegVal(_HelperDll.RegistryFunctions.Regkind.LocalMachine, keyname, "Path", sFolder);
                                             } catch (Exception e) {
                                                 w.Log("Cannot add CASE-Builder path to trusted locations for Office 14.0. " + e.Message);
                                             }
@@ -532,14 +532,14 @@ namespace _CSInstallWrapper
                                                 string keyname = skey + @"\" + sSubKey;
 
 
-                                                Microsoft.Win32.RegistryKey rkParent = _HelperDll.RegistryFunctions.GetRegKey(_HelperDll.RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, skey, true);
+                                                Microsoft.Win32.RegistryKey rkParent = _HelperDll.RegistryFunctions.GetRegKey(_HelperDll.RegistryFunctions.Regkind.LocalMachine, skey, true);
                                                 if (rkParent != null) {
-                                                    Microsoft.Win32.RegistryKey rk = _HelperDll.RegistryFunctions.GetRegKey(_HelperDll.RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, keyname, true);
+                                                    Microsoft.Win32.RegistryKey rk = _HelperDll.RegistryFunctions.GetRegKey(_HelperDll.RegistryFunctions.Regkind.LocalMachine, keyname, true);
                                                     if (rk == null) {
                                                         rkParent.CreateSubKey(sSubKey);
                                                     }
                                                 }
-                                                _HelperDll.RegistryFunctions.SetRegVal(_HelperDll.RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, keyname, "Path", sFolder);
+                                                _HelperDll.RegistryFunctions.SetRegVal(_HelperDll.RegistryFunctions.Regkind.LocalMachine, keyname, "Path", sFolder);
                                             } catch (Exception e) {
                                                 w.Log("Cannot add CASE-Builder path to trusted locations for Office 16.0. " + e.Message);
                                             }
@@ -1061,14 +1061,14 @@ namespace _CSInstallWrapper
         }
         private void AdjustMSOfficeAccessSecurity() {
             try {
-                _HelperDll.RegistryFunctions.SetRegVal(_HelperDll.RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, @"Software\Microsoft\Office\14.0\Access\Security", "VBAWarnings", 1);
+                _HelperDll.RegistryFunctions.SetRegVal(_HelperDll.RegistryFunctions.Regkind.LocalMachine, @"Software\Microsoft\Office\14.0\Access\Security", "VBAWarnings", 1);
             }  catch (Exception e) {
 
                 w.Log("AdjustMSOfficeAccessSecurity Office 14.0 error " + e.Message);
             }
 
             try {
-                _HelperDll.RegistryFunctions.SetRegVal(_HelperDll.RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, @"Software\Microsoft\Office\16.0\Access\Security", "VBAWarnings", 1);
+                _HelperDll.RegistryFunctions.SetRegVal(_HelperDll.RegistryFunctions.Regkind.LocalMachine, @"Software\Microsoft\Office\16.0\Access\Security", "VBAWarnings", 1);
             } catch (Exception e) {
                 w.Log("AdjustMSOfficeAccessSecurity Office 16.0 error " + e.Message);
             }

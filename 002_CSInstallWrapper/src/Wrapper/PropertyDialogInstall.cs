@@ -328,7 +328,7 @@ namespace _CSInstallWrapper
         if (w.nWarningsInstall == 0 || Parameters.Silent)
         {
           ps.actualPage.m_sWantedPage = ps.pdFollowingPage;
-          ps.PressButton(Buttons.PSBTN_NEXT);
+          ps.PressButton(PropertySheet.Buttons.btNEXT);
         }
       }
       return true;
@@ -665,7 +665,7 @@ namespace _CSInstallWrapper
 
               sCmdLine = "/v\"INSTALLDIR=\\\"" + sProgramPath + "\\\" WRAPPER=1\" " + w.sInstallLanguageCode;
 
-              if (w.cfg.verboseMode == ConfigFileClass.KindOfVerboseMode.modeQuiet) // quiet
+              if (w.cfg.verboseMode == ConfigFileClass.KindOfVerboseMode.quiet) // quiet
               {
                 if (!Directory.Exists(@"c:\Temp\instlogs"))
                   Directory.CreateDirectory(@"c:\Temp\instlogs");
@@ -676,7 +676,7 @@ namespace _CSInstallWrapper
                 sCmdLine = "/v\"/quiet INSTALLDIR=\\\"" + sProgramPath + "\\\" WRAPPER=1" + langExt + logCmd + "\" " + w.sInstallLanguageCode + " /s";
               }
 
-              if (w.cfg.verboseMode == ConfigFileClass.KindOfVerboseMode.modePassive) // passive
+              if (w.cfg.verboseMode == ConfigFileClass.KindOfVerboseMode.passive) // passive
                 sCmdLine = "/v\"/passive INSTALLDIR=\\\"" + sProgramPath + "\\\" WRAPPER=1" + langExt + "\" " + w.sInstallLanguageCode + " /s";
 
               if (sInstallPath == "#empty")
@@ -722,10 +722,10 @@ namespace _CSInstallWrapper
                 sCmdLine = sProgramPath;
 
 
-              if (w.cfg.verboseMode == ConfigFileClass.KindOfVerboseMode.modeQuiet) // quiet
+              if (w.cfg.verboseMode == ConfigFileClass.KindOfVerboseMode.quiet) // quiet
                 sCmdLine += " /quiet";
 
-              if (w.cfg.verboseMode == ConfigFileClass.KindOfVerboseMode.modePassive) // passive
+              if (w.cfg.verboseMode == ConfigFileClass.KindOfVerboseMode.passive) // passive
                 sCmdLine += " /passive";
 
               blUseShellAPI = false;  // use msiexec.exe for installation
@@ -794,7 +794,7 @@ namespace _CSInstallWrapper
             Process proc = Process.Start(psi);
             w.Log("Process started, wait for exit.");
 
-            if (w.cfg.verboseMode == ConfigFileClass.KindOfVerboseMode.modeQuiet)
+            if (w.cfg.verboseMode == ConfigFileClass.KindOfVerboseMode.quiet)
               progressBarTotal.Visible = true;
 
             timer1.Enabled = true;
@@ -868,7 +868,7 @@ namespace _CSInstallWrapper
             }
             #endregion
             w.needsDelayedReboot = w.needsDelayedReboot || (oInstallable.kindOfReboot == InstallableObject.KindOfReboot.delayed);
-            needsImmediateReboot = oInstallable.kindOfReboot == InstallableObject.KindOfReboot.immediately;
+            needsImmediateReboot = oInstallable.kindOfReboot == InstallableObject.KindOfReboot.immediate;
             if (needsImmediateReboot)
             {
               PrepareReboot(true);
@@ -919,7 +919,7 @@ namespace _CSInstallWrapper
       else
         RebootRegistry = @"Software\Microsoft\Windows\CurrentVersion\RunOnce";
 
-      RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.HKEYLocalMachine, RebootRegistry, "CSWrapper", path + RebootRegister);
+      RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, RebootRegistry, "CSWrapper", path + RebootRegister);
 
       if (rebootNow)
       {
@@ -980,10 +980,10 @@ namespace _CSInstallWrapper
     {
       string RebootRegistry;
       RebootRegistry = @"Software\Microsoft\Windows\CurrentVersion\RunOnce";
-      RegistryFunctions.DeleteRegVal(RegistryFunctions.Regkind.HKEYLocalMachine, RebootRegistry, "CSWrapper");
+      RegistryFunctions.DeleteRegVal(RegistryFunctions.Regkind.LocalMachine, RebootRegistry, "CSWrapper");
 
       RebootRegistry = @"Software\Microsoft\Windows\CurrentVersion\Run";
-      RegistryFunctions.DeleteRegVal(RegistryFunctions.Regkind.HKEYLocalMachine, RebootRegistry, "CSWrapper");
+      RegistryFunctions.DeleteRegVal(RegistryFunctions.Regkind.LocalMachine, RebootRegistry, "CSWrapper");
     }
   }
 }

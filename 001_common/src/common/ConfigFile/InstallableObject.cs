@@ -83,7 +83,7 @@ namespace _ConfigFile {
             csTool,
             commonProgram,
             csLibrary,
-            unknown
+            unknown, csAutomaticFeature, sommerPlugin
         }
 
         public enum KindOfInstallAction {

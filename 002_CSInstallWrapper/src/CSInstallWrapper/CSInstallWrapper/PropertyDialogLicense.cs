@@ -144,7 +144,7 @@ namespace _CSInstallWrapper
 			if(rbAccept.Checked)
 			{
 				licenseAccepted = true;
-				if(w.cfg.installationType != _ConfigFile.ConfigFileClass.InstallationType.simple ||
+				if(w.cfg.installationType != _ConfigFile.ConfigFileClass.InstallationType.standalone ||
 					w.cfg.standaloneType != _ConfigFile.ConfigFileClass.StandaloneType.full)
 				{
 					if(false ==  w.CheckLaunchConditions(true,false))

@@ -123,7 +123,7 @@ namespace _CSInstallWrapper
 			labelTitle1.Text = WrapperTexts.IDS_GET_INSTALLFOLDER;
 			ps.progressBar1.Visible = false;
 
-			if(w.cfg.installationType == _ConfigFile.ConfigFileClass.InstallationType.simple)
+			if(w.cfg.installationType == _ConfigFile.ConfigFileClass.InstallationType.standalone)
 			{
 				labelPath.Text = labelPath.Text.Replace("CASE Suite",w.cfg.sInstallationTitle);
 				labelPathLib.Visible = false;
@@ -163,7 +163,7 @@ namespace _CSInstallWrapper
 
 			textEditorPath.Text = w.m_sInstallFolderPrograms;
 			textEditorPath.Focus();
-			if(w.cfg.installationType != _ConfigFile.ConfigFileClass.InstallationType.simple)
+			if(w.cfg.installationType != _ConfigFile.ConfigFileClass.InstallationType.standalone)
 			{
 				w.m_sInstallFolderLibraries = GetLibraryRootFolder();
 				textBoxPathLib.Text = w.m_sInstallFolderLibraries;
@@ -392,9 +392,9 @@ namespace _CSInstallWrapper
 
 			sKey = "Software\\Talnodor\\CASE";
 			sKeyName = "InstallPath";
-			RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE,sKey,sKeyName,w.m_sInstallFolderPrograms); 
+			RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine,sKey,sKeyName,w.m_sInstallFolderPrograms); 
 	
-			if(w.cfg.installationType != _ConfigFile.ConfigFileClass.InstallationType.simple)
+			if(w.cfg.installationType != _ConfigFile.ConfigFileClass.InstallationType.standalone)
 			{
 				w.m_sInstallFolderLibraries = textBoxPathLib.Text;
 				if(w.m_sInstallFolderLibraries.EndsWith("\\"))
@@ -461,13 +461,13 @@ namespace _CSInstallWrapper
 
 					sKey = "Software\\Talnodor\\CASE";
 					sKeyName = "LibraryPath";
-					RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE,sKey,sKeyName,w.m_sInstallFolderLibraries); 
+					RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine,sKey,sKeyName,w.m_sInstallFolderLibraries); 
 				}
 			}
-			if(w.cfg.installationType == _ConfigFile.ConfigFileClass.InstallationType.simple)
+			if(w.cfg.installationType == _ConfigFile.ConfigFileClass.InstallationType.standalone)
 			{
 				if(!w.cfg.IsTargetFree && w.m_sInstallFolderPrograms != null && w.m_sInstallFolderPrograms.Length > 0)
-					RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE,"Software\\Talnodor\\Case\\_Standalone","InstallPath",w.m_sInstallFolderPrograms); 
+					RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine,"Software\\Talnodor\\Case\\_Standalone","InstallPath",w.m_sInstallFolderPrograms); 
 
 				if(w.cfg.standaloneType == _ConfigFile.ConfigFileClass.StandaloneType.full)
 				{
@@ -524,7 +524,7 @@ namespace _CSInstallWrapper
 					string sKey = "Software\\Talnodor\\CASE";
 					string sValue;
 					string sKeyName = "InstallPath";
-					if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, sKey, sKeyName, out sValue))
+					if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sKey, sKeyName, out sValue))
 					{
 						if(sValue.Length > 0)
 							sInstallFolder = sValue;
@@ -599,7 +599,7 @@ namespace _CSInstallWrapper
 
 				try
 				{
-					if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, sKey, sKeyName, out sValue))
+					if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sKey, sKeyName, out sValue))
 					{
 						s = sValue;
 					}

@@ -119,6 +119,7 @@ namespace _CSInstallWrapper
 		// Now comes the code for the C# version
 		public Wrapper()
 		{
+			Helper.Logger = this;
 			this.Prepare4thLanguages();
 			this.InitializeComponent();
 			
@@ -144,7 +145,7 @@ namespace _CSInstallWrapper
 			blConfigReadSuccess = cfg.ReadConfigFile(sConfigFilePath);
 			if (blConfigReadSuccess)
             {
-				if (cfg.installationType == ConfigFileClass.InstallationType.stdAlone && cfg.standaloneType == ConfigFileClass.StandaloneType.stdBacStack)
+				if (cfg.installationType == ConfigFileClass.InstallationType.standalone && cfg.standaloneType == ConfigFileClass.StandaloneType.stdBacStack)
                 {
 					Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = CultureInfo.CreateSpecificCulture("en-US");
 					sInstallLanguageCode = "/L1033";
@@ -276,14 +277,14 @@ namespace _CSInstallWrapper
 			{
 				errorCondition = ErrorCondition.launchCondition;
 			}
-			if (cfg.installationType == ConfigFileClass.InstallationType.stdAlone)
+			if (cfg.installationType == ConfigFileClass.InstallationType.standalone)
 			{
 				if (!PrepareStandAloneInstallation())
 				{
 					errorCondition = ErrorCondition.launchCondition;
 				}
 			}
-			else if (cfg.installationType == ConfigFileClass.InstallationType.stdInstall)
+			else if (cfg.installationType == ConfigFileClass.InstallationType.programs)
 			{
 				PrepareSuiteInstallation();
 			}
@@ -298,7 +299,7 @@ namespace _CSInstallWrapper
 				bDebugging = true;
 			}
 
-			if (!(cfg.installationType == ConfigFileClass.InstallationType.stdAlone && cfg.standaloneType == ConfigFileClass.StandaloneType.stdBacStack))
+			if (!(cfg.installationType == ConfigFileClass.InstallationType.standalone && cfg.standaloneType == ConfigFileClass.StandaloneType.stdBacStack))
 			{
 				CheckRegistryConsistency();
 			}

@@ -295,7 +295,7 @@ namespace _CSInstallWrapper
                 // If something is found, report that the required program(s) must be installed
                 foreach (InstallableObject oInstall in cfg.installablePrograms)
                 {
-                    if (oInstall.kindOfFeature == InstallableObject.KindOfFeature.normal && oInstall.isAlreadyInstalled == false)
+                    if (oInstall.kindOfFeature == InstallableObject.KindOfFeature.commonProgram && oInstall.isAlreadyInstalled == false)
                     {
                         string sNameInstall = oInstall.GetDisplayName(sActualCulture);
                         if (oInstall.sInternalName == "SQLServerCompact64" || oInstall.sInternalName == "SQLServerCompact64_40")
@@ -346,7 +346,7 @@ namespace _CSInstallWrapper
                 // now show a hint for programs that have to be installed separately
                 foreach (InstallableObject oInstall in cfg.installablePrograms)
                 {
-                    if (oInstall.kindOfFeature == InstallableObject.KindOfFeature.normal && oInstall.isAlreadyInstalled == false)
+                    if (oInstall.kindOfFeature == InstallableObject.KindOfFeature.commonProgram && oInstall.isAlreadyInstalled == false)
                     {
                         string sNameInstall = oInstall.GetDisplayName(sActualCulture);
                         if (oInstall.sInternalName == "AdobeReader")
@@ -742,7 +742,7 @@ namespace _CSInstallWrapper
                 {
                     string strRes = "";
                     string strRegPath = Path.Combine(@"Software\Talnodor\Case\_Case-Package", strPackage);
-                    bool blRes = RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, strRegPath, "Name", out strRes);
+                    bool blRes = RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, strRegPath, "Name", out strRes);
                     if (blRes && strRes != null && strRes.Length > 0)
                     {
                         return strRes;

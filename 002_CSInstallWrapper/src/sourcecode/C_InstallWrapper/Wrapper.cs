@@ -18,10 +18,10 @@ namespace _CSInstallWrapper
             {
                 var caseRegPath = @"Software\Talnodor\CASE";
                 string keyName = System.IO.Path.Combine(caseRegPath, "CASE-Corel");
-                RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, keyName, "CaseCorelLanguage", sLicenseCulture);
-                RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, keyName, "CaseCorelTranslationResourcePath", System.IO.Path.Combine(commonInfo.corelDrawInfoClass.sCorelInstallPath, @"Draw\GMS\CaseLibraryTranslations.xml"));
-                RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, keyName, "InstallPath", System.IO.Path.Combine(commonInfo.corelDrawInfoClass.sCorelInstallPath, @"Draw\GMS\"));
-                RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, keyName, "Version", commonInfo.corelDrawInfoClass.sCorelMacroVersion);
+                RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, keyName, "CaseCorelLanguage", sLicenseCulture);
+                RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, keyName, "CaseCorelTranslationResourcePath", System.IO.Path.Combine(commonInfo.corelDrawInfoClass.sCorelInstallPath, @"Draw\GMS\CaseLibraryTranslations.xml"));
+                RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, keyName, "InstallPath", System.IO.Path.Combine(commonInfo.corelDrawInfoClass.sCorelInstallPath, @"Draw\GMS\"));
+                RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, keyName, "Version", commonInfo.corelDrawInfoClass.sCorelMacroVersion);
             }
         }
 
@@ -52,13 +52,13 @@ namespace _CSInstallWrapper
 
                     string install_path = System.IO.Path.Combine(working_directory, oI.sExecutableName);
 
-                    RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, keyname, "WorkingDirectory", working_directory);
-                    RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, keyname, "InstallPath", install_path);
+                    RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, keyname, "WorkingDirectory", working_directory);
+                    RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, keyname, "InstallPath", install_path);
 
-                    RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, keyname, "ProductCode", oI.sGuid);
+                    RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, keyname, "ProductCode", oI.sGuid);
 
-                    RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, keyname, "Name", displayname);
-                    RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, keyname, "Parameter", "-applicationLanguage [Language]");
+                    RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, keyname, "Name", displayname);
+                    RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, keyname, "Parameter", "-applicationLanguage [Language]");
                }
                 #endregion LicenceTransferTool_X
             }
@@ -108,7 +108,7 @@ namespace _CSInstallWrapper
 
         public bool UpdateRegistryAfterUninstall(_ConfigFile.InstallableObject oI, bool doRegistryOnly)
         {
-            if (cfg.installationType == _ConfigFile.ConfigFileClass.InstallationType.STANDALONE)
+            if (cfg.installationType == _ConfigFile.ConfigFileClass.InstallationType.standalone)
                 return UpdateRegistryAfterUninstallStandalone(oI, doRegistryOnly);
             else
                 return UpdateRegistryAfterUninstallSuite(oI, doRegistryOnly);
@@ -125,7 +125,7 @@ namespace _CSInstallWrapper
                 //german transfer license tool is besides SensorManager the only one, which is "standalone" only installed (but within suite folder)
                 //special case: uninstall should also uninstall the standalone too, see SDVD-359
                 var caseRegPath = @"Software\Talnodor\CASE"; 
-                RegistryFunctions.DeleteSubKey(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, caseRegPath, "_Standalone");
+                RegistryFunctions.DeleteSubKey(RegistryFunctions.Regkind.LocalMachine, caseRegPath, "_Standalone");
 
                 sKeyName = @"Software\Talnodor\CASE";
                 if (oI.isTool)
@@ -500,7 +500,7 @@ namespace _CSInstallWrapper
 
                 //at last, delete "Tools" folder in case-registry
                 sKeyName = @"Software\Talnodor\CASE";
-                RegistryFunctions.DeleteSubKey(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, sKeyName, "Tools");
+                RegistryFunctions.DeleteSubKey(RegistryFunctions.Regkind.LocalMachine, sKeyName, "Tools");
 
                 return true;
             }
@@ -516,16 +516,16 @@ namespace _CSInstallWrapper
             List<string> keysToDelete = new List<string>();
 
             List<string> sSubKeys = null;
-            if (RegistryFunctions.EnumSubKeys(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, sKeyName, ref sSubKeys) && sSubKeys != null && sSubKeys.Count > 0)
+            if (RegistryFunctions.EnumSubKeys(RegistryFunctions.Regkind.LocalMachine, sKeyName, ref sSubKeys) && sSubKeys != null && sSubKeys.Count > 0)
             {
                 foreach (string s in sSubKeys)
                 {
                     try
                     {
-                        if ((RegistryFunctions.GetRegKey(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, System.IO.Path.Combine(sKeyName, s))) != null)
+                        if ((RegistryFunctions.GetRegKey(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sKeyName, s))) != null)
                         {
                             string sPackageVersions;
-                            if ((RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, System.IO.Path.Combine(sKeyName, s), "Package", out sPackageVersions)) && sPackageVersions != null && sPackageVersions.Length > 0)
+                            if ((RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sKeyName, s), "Package", out sPackageVersions)) && sPackageVersions != null && sPackageVersions.Length > 0)
                             {
                                 //new version with package versions
 
@@ -545,7 +545,7 @@ namespace _CSInstallWrapper
                                             refs.Remove(sPackageVersion);
                                             if (refs.Count > 0)
                                             {
-                                                RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, System.IO.Path.Combine(sKeyName, s), "Package", String.Join(";", refs.ToArray()));
+                                                RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sKeyName, s), "Package", String.Join(";", refs.ToArray()));
                                                 if (!doRegistryOnly)
                                                     keysToDelete.Add(s);
                                             }
@@ -572,9 +572,9 @@ namespace _CSInstallWrapper
             }
 
             foreach (string s in keysToDelete)
-                RegistryFunctions.DeleteSubKeyTree(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, sKeyName, s);
+                RegistryFunctions.DeleteSubKeyTree(RegistryFunctions.Regkind.LocalMachine, sKeyName, s);
 
-            RegistryFunctions.DeleteSubKey(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, sRegPath, sRegistryName);
+            RegistryFunctions.DeleteSubKey(RegistryFunctions.Regkind.LocalMachine, sRegPath, sRegistryName);
         }
 
         #region cleanup
@@ -583,7 +583,7 @@ namespace _CSInstallWrapper
         {
             string sKeyName = @"Software\Talnodor\CASE";
             List<string> sSubKeys = null;
-            if (RegistryFunctions.EnumSubKeys(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, sKeyName, ref sSubKeys) && sSubKeys != null && sSubKeys.Count > 0)
+            if (RegistryFunctions.EnumSubKeys(RegistryFunctions.Regkind.LocalMachine, sKeyName, ref sSubKeys) && sSubKeys != null && sSubKeys.Count > 0)
             {
                 foreach (string s in sSubKeys)
                 {
@@ -594,7 +594,7 @@ namespace _CSInstallWrapper
 
             sKeyName += @"\Tools";
             sSubKeys = null;
-            if (RegistryFunctions.EnumSubKeys(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, sKeyName, ref sSubKeys) && sSubKeys != null && sSubKeys.Count > 0)
+            if (RegistryFunctions.EnumSubKeys(RegistryFunctions.Regkind.LocalMachine, sKeyName, ref sSubKeys) && sSubKeys != null && sSubKeys.Count > 0)
             {
                 foreach (string s in sSubKeys)
                 {
@@ -608,16 +608,16 @@ namespace _CSInstallWrapper
             string sKeyName = System.IO.Path.Combine(sRegPath, sRegistryName);
             List<string> tempKeys = new List<string>();
             List<string> sSubKeys = null;
-            if (RegistryFunctions.EnumSubKeys(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, sKeyName, ref sSubKeys) && sSubKeys != null && sSubKeys.Count > 0)
+            if (RegistryFunctions.EnumSubKeys(RegistryFunctions.Regkind.LocalMachine, sKeyName, ref sSubKeys) && sSubKeys != null && sSubKeys.Count > 0)
             {
                 foreach (string s in sSubKeys)
                 {
                     try
                     {
-                        if ((RegistryFunctions.GetRegKey(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, System.IO.Path.Combine(sKeyName, s))) != null)
+                        if ((RegistryFunctions.GetRegKey(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sKeyName, s))) != null)
                         {
                             string sPackageVersions;
-                            if ((RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, System.IO.Path.Combine(sKeyName, s), "Package", out sPackageVersions)) && sPackageVersions != null && sPackageVersions.Length > 0)
+                            if ((RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sKeyName, s), "Package", out sPackageVersions)) && sPackageVersions != null && sPackageVersions.Length > 0)
                             {
                                 //new version with package versions
 
@@ -633,7 +633,7 @@ namespace _CSInstallWrapper
                                         refs.Remove(sPackageVersion);
                                         if (refs.Count > 0)
                                         {
-                                            RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, System.IO.Path.Combine(sKeyName, s), "Package", String.Join(";", refs.ToArray()));
+                                            RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sKeyName, s), "Package", String.Join(";", refs.ToArray()));
                                         }
                                         else
                                             tempKeys.Add(s);
@@ -655,10 +655,10 @@ namespace _CSInstallWrapper
                 foreach (string s in tempKeys)
                 {
                     if (!keptPackages.Contains(s))
-                        RegistryFunctions.DeleteSubKeyTree(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, sKeyName, s);
+                        RegistryFunctions.DeleteSubKeyTree(RegistryFunctions.Regkind.LocalMachine, sKeyName, s);
                 }
 
-                RegistryFunctions.DeleteSubKey(RegistryFunctions.Regkind.HKEY_LOCAL_MACHINE, sRegPath, sRegistryName);
+                RegistryFunctions.DeleteSubKey(RegistryFunctions.Regkind.LocalMachine, sRegPath, sRegistryName);
             }
         }
         #endregion

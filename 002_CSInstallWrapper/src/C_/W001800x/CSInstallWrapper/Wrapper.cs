@@ -9,10 +9,6 @@ using System.Reflection;
 using _CommonInfo;
 using _ConfigFile;
 using _HelperDll;
-using _Installer;
-using _Registry;
-using _RegAuth;
-using _WinFirewall;
 
 namespace _CSInstallWrapper
 {
@@ -23,7 +19,7 @@ namespace _CSInstallWrapper
     {
         public bool PrepareSuitePatchInstallation()
         {
-            if (cfg.installationType != ConfigFileClass.InstallationType.SuiteParallel)
+            if (cfg.installationType != ConfigFileClass.InstallationType.programPatch)
             {
                 return true;
             }
@@ -33,7 +29,7 @@ namespace _CSInstallWrapper
             string[] subkeys = null;
             string sTmp;
             bool blCorrespondingPackageVersionFound = false;
-            if (RegistryFunctions.EnumSubKeys(RegistryFunctions.Regkind.HKLM, sBaseRegKey, out subkeys) && (subkeys.Length != 0))
+            if (RegistryFunctions.EnumSubKeys(RegistryFunctions.Regkind.LocalMachine, sBaseRegKey, out subkeys) && (subkeys.Length != 0))
             {
                 foreach (string subkey in subkeys)
                 {
@@ -42,7 +38,7 @@ namespace _CSInstallWrapper
                         switch (subkey)
                         {
                             case "5.3":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "5.3"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "5.3"), "Name", out sTmp))
                                 {
                                     if ((sTmp == "5.3") ||
                                         (sTmp == "5.3 Patch 1") ||
@@ -53,7 +49,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "5.2":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "5.2"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "5.2"), "Name", out sTmp))
                                 {
                                     if ((sTmp == "5.2 SR5") ||
                                         (sTmp == "5.2 SR5 Patch 1"))
@@ -63,7 +59,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "5.1":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "5.1"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "5.1"), "Name", out sTmp))
                                 {
                                     if ((sTmp == "5.1") ||
                                         (sTmp == "5.1 SR1"))
@@ -73,7 +69,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "5.0":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "5.0"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "5.0"), "Name", out sTmp))
                                 {
                                     if ((sTmp == "5.0") ||
                                         (sTmp == "5.0 SR1") ||
@@ -87,7 +83,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "4.1":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "4.1"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "4.1"), "Name", out sTmp))
                                 {
                                     if ((sTmp == "4.1 SR2") ||
                                         (sTmp == "4.1 SR2 Patch 1"))
@@ -97,7 +93,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "4.0":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "4.0"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "4.0"), "Name", out sTmp))
                                 {
                                     if ((sTmp == "4.0") ||
                                         (sTmp == "4.0 SR1"))
@@ -107,7 +103,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "3.11":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "3.11"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "3.11"), "Name", out sTmp))
                                 {
                                     if (sTmp == "3.11")
                                     {
@@ -116,7 +112,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "3.10":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "3.10"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "3.10"), "Name", out sTmp))
                                 {
                                     if ((sTmp == "3.10") ||
                                         (sTmp == "3.10 SR1") ||
@@ -127,7 +123,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "3.9":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "3.9"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "3.9"), "Name", out sTmp))
                                 {
                                     if (sTmp == "3.9")
                                     {
@@ -136,7 +132,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "3.8":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "3.8"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "3.8"), "Name", out sTmp))
                                 {
                                     if (sTmp == "3.8")
                                     {
@@ -145,7 +141,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "3.7":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "3.7"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "3.7"), "Name", out sTmp))
                                 {
                                     if (sTmp == "3.7")
                                     {
@@ -154,7 +150,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "3.6":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "3.6"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "3.6"), "Name", out sTmp))
                                 {
                                     if ((sTmp == "3.6") ||
                                         (sTmp == "3.6 SR1") ||
@@ -165,16 +161,16 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "3.5":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "3.5"), "Version", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "3.5"), "Version", out sTmp))
                                 {
                                     if ((sTmp == "3.5.0.2") || (sTmp == "3.5.0.1"))
                                     {
-                                        RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "3.5"), "Name", "3.5 SR1");
+                                        RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "3.5"), "Name", "3.5 SR1");
                                     }
                                 }
                                 if (cfg.sFullVersion == "3.5.0.3") // install 3.5 Patch 1
                                 {
-                                    if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "3.5"), "Name", out sTmp))
+                                    if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "3.5"), "Name", out sTmp))
                                     {
                                         if ((sTmp == "3.5") ||
                                             (sTmp == "3.5 Patch 1"))
@@ -185,7 +181,7 @@ namespace _CSInstallWrapper
                                 }
                                 else
                                 {
-                                    if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "3.5"), "Name", out sTmp))
+                                    if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "3.5"), "Name", out sTmp))
                                     {
                                         if ((sTmp == "3.5") ||
                                             (sTmp == "3.5 Patch 1") ||
@@ -198,7 +194,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "3.4":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "3.4"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "3.4"), "Name", out sTmp))
                                 {
                                     if ((sTmp == "3.4") ||
                                         (sTmp == "3.4 Patch 05/2015") ||
@@ -210,7 +206,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "3.3":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "3.3"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "3.3"), "Name", out sTmp))
                                 {
                                     if ((sTmp == "3.3") ||
                                         (sTmp == "3.3 SR1"))
@@ -220,7 +216,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "3.2":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "3.2"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "3.2"), "Name", out sTmp))
                                 {
                                     if ((sTmp == "3.2") ||
                                         (sTmp == "3.2 Patch 07/2014") ||
@@ -231,7 +227,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "3.1":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "3.1"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "3.1"), "Name", out sTmp))
                                 {
                                     if ((sTmp == "3.1") ||
                                         (sTmp == "3.1 Patch 05/2013") ||
@@ -245,7 +241,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "3.0":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "3.0"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "3.0"), "Name", out sTmp))
                                 {
                                     if ((sTmp == "3.0") ||
                                         (sTmp == "3.0 Patch 08/2012") ||
@@ -260,7 +256,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "2.6":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "2.6"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "2.6"), "Name", out sTmp))
                                 {
                                     if ((sTmp == "2.6") ||
                                         (sTmp == "2.6 SR1") ||
@@ -272,7 +268,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "2.5":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "2.5"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "2.5"), "Name", out sTmp))
                                 {
                                     if ((sTmp == "2.5") ||
                                         (sTmp == "2.5 Patch 04/2011") ||
@@ -283,7 +279,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "2.2":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "2.2"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "2.2"), "Name", out sTmp))
                                 {
                                     if ((sTmp == "2.2") ||
                                         (sTmp == "2.2 SR2") ||
@@ -295,7 +291,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "2.1":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "2.1"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "2.1"), "Name", out sTmp))
                                 {
                                     if ((sTmp == "2.1 SR2") ||
                                         (sTmp == "2.1 SR1") ||
@@ -306,7 +302,7 @@ namespace _CSInstallWrapper
                                 }
                                 continue;
                             case "2.0":
-                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, System.IO.Path.Combine(sBaseRegKey, "2.0"), "Name", out sTmp))
+                                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sBaseRegKey, "2.0"), "Name", out sTmp))
                                 {
                                     if ((sTmp == "2.0 SR1") ||
                                         (sTmp == "2.0"))
@@ -345,7 +341,7 @@ namespace _CSInstallWrapper
             }
 
             sBaseRegKey = System.IO.Path.Combine("Software\\Talnodor\\Case\\_Case-Package", cfg.sPackageVersion);
-            RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.HKLM, sBaseRegKey, "Version", out sTmp);
+            RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sBaseRegKey, "Version", out sTmp);
             if (commonInfo.CompareVersions(cfg.sFullVersion, sTmp) < 0)
             {
                 string text = WrapperTexts.IDS_NEWER_VERSION_INSTALLED + "(" + cfg.sVersionName + ")";
@@ -361,8 +357,8 @@ namespace _CSInstallWrapper
 
         public bool PrepareStandAloneInstallation()
         {
-            if ((cfg.standaloneType == ConfigFileClass.StandaloneType.noSuiteCheck) ||
-                ((cfg.standaloneType == ConfigFileClass.StandaloneType.suiteCheck) &&
+            if ((cfg.standaloneType == ConfigFileClass.StandaloneType.independent) ||
+                ((cfg.standaloneType == ConfigFileClass.StandaloneType.singleFile) &&
                  cfg.IsTargetFree))
             {
                 return true;
@@ -371,7 +367,7 @@ namespace _CSInstallWrapper
             string sBaseRegKey = "Software\\Talnodor\\Case\\_Case-Package";
 
             string[] subkeys;
-            if (RegistryFunctions.EnumSubKeys(RegistryFunctions.Regkind.HKLM, sBaseRegKey, out subkeys) && (subkeys.Length != 0))
+            if (RegistryFunctions.EnumSubKeys(RegistryFunctions.Regkind.LocalMachine, sBaseRegKey, out subkeys) && (subkeys.Length != 0))
             {
                 string text = WrapperTexts.IDS_NO_STANDALONE_INSTALL;
                 string title = WrapperTexts.IDS_INSTALL_NOT_POSSIBLE;
@@ -385,7 +381,7 @@ namespace _CSInstallWrapper
             {
                 m_sInstallFolderPrograms = "";
             }
-            RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.HKLM, "Software\\Talnodor\\Case\\_Standalone", "InstallPath", m_sInstallFolderPrograms);
+            RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, "Software\\Talnodor\\Case\\_Standalone", "InstallPath", m_sInstallFolderPrograms);
 
             return true;
         }
@@ -406,7 +402,7 @@ namespace _CSInstallWrapper
                     sRegKey = @"SOFTWARE\Microsoft\Office\14.0\Common\FilesPaths";
                     sValName = "mso.dll";
                     sTmp = "";
-                    blSuccess = RegistryFunctions.GetRegVal64(RegistryFunctions.Regkind.HKLM, sRegKey, sValName, ref sTmp);
+                    blSuccess = RegistryFunctions.GetRegVal64(RegistryFunctions.Regkind.LocalMachine, sRegKey, sValName, out sTmp);
                     if (!blSuccess)
                         _blCleanOfficeRegistry = true;
                 }
@@ -427,7 +423,7 @@ namespace _CSInstallWrapper
                     //old registry key that is created when installing sth like "Access Database Engine"
                     var sRegKey = @"SOFTWARE\Microsoft\Office\14.0\Common\FilesPaths";
                     var sValName = "mso.dll";
-                    RegistryFunctions.DeleteRegVal64(RegistryFunctions.Regkind.HKLM, sRegKey, sValName);
+                    RegistryFunctions.DeleteRegVal64(RegistryFunctions.Regkind.LocalMachine, sRegKey, sValName);
                 }
             }
         }
@@ -450,7 +446,7 @@ namespace _CSInstallWrapper
             //special configuration requirement: 4.1 Patch 1/2 for Vision
             try
             {
-                if ((cfg.installationType == ConfigFileClass.InstallationType.SuiteParallel) &&
+                if ((cfg.installationType == ConfigFileClass.InstallationType.programPatch) &&
                     (cfg.sVersionName == "4.1 SR2 Patch 1") &&
                     oI.sInternalName.StartsWith("CASEVision"))
                 {
@@ -491,7 +487,7 @@ namespace _CSInstallWrapper
 
             if (oI.doRegistryOnly)
             {
-                if (cfg.installationType == ConfigFileClass.InstallationType.StandaloneParallel)
+                if (cfg.installationType == ConfigFileClass.InstallationType.standalone)
                 {
                     blRet = true;
                 }
@@ -509,7 +505,7 @@ namespace _CSInstallWrapper
             }
             else
             {
-                if (cfg.installationType == ConfigFileClass.InstallationType.StandaloneParallel)
+                if (cfg.installationType == ConfigFileClass.InstallationType.standalone)
                 {
                     blRet = UpdateRegistryAfterInstallStandalone(oI);
                 }

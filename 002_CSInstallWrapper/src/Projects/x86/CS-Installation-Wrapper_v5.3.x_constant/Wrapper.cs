@@ -12,7 +12,7 @@ namespace _CSInstallWrapper
         {
 			commonInfo.uninstallableInfoClass.GetUninstallablePrograms();
 			commonInfo.uninstallableInfoClass.GetUninstallableVersions();
-            if (cfg.installationType != _ConfigFile.ConfigFileClass.InstallationType.STANDALONE)
+            if (cfg.installationType != _ConfigFile.ConfigFileClass.InstallationType.standalone)
             {
                 return;
             }
@@ -20,7 +20,7 @@ namespace _CSInstallWrapper
             string regPath = "Software\\Talnodor\\CASE\\_CASE-Package";
             List<string> probablyToDelete = new List<string>();
             string[] versions = null;
-            _HelperDll.RegistryFunctions.Regkind baseKey = _HelperDll.RegistryFunctions.Regkind.HKLM;
+            _HelperDll.RegistryFunctions.Regkind baseKey = _HelperDll.RegistryFunctions.Regkind.LocalMachine;
             _HelperDll.RegistryFunctions.EnumSubKeys(baseKey, regPath, out versions);
             if (versions != null)
             {
@@ -70,7 +70,7 @@ namespace _CSInstallWrapper
                     DeleteKeyFromRegistry(oI.sPackageVersion, regPath, oI.sRegistryName, sMachineTitle, doRegistryOnly);
                 }
                 regPath = "Software\\Talnodor\\CASE";
-                _HelperDll.RegistryFunctions.DeleteSubKey(_HelperDll.RegistryFunctions.Regkind.HKLM, regPath, "Tools");
+                _HelperDll.RegistryFunctions.DeleteSubKey(_HelperDll.RegistryFunctions.Regkind.LocalMachine, regPath, "Tools");
             }
             catch (Exception)
             {
@@ -89,7 +89,7 @@ namespace _CSInstallWrapper
         private string GetPackageVersionFromRegistry()
         {
             string[] versions = null;
-            _HelperDll.RegistryFunctions.Regkind baseKey = _HelperDll.RegistryFunctions.Regkind.HKLM;
+            _HelperDll.RegistryFunctions.Regkind baseKey = _HelperDll.RegistryFunctions.Regkind.LocalMachine;
             if (_HelperDll.RegistryFunctions.EnumSubKeys(baseKey, "Software\\Talnodor\\CASE\\_CASE-Package", out versions))
             {
                 packageVersionsFromRegistry.Clear();
@@ -153,7 +153,7 @@ namespace _CSInstallWrapper
                 sRegPath = Path.Combine(sRegPath, oInstall.sRegistryName);
                 List<String> lVersions = new List<string>();
                 List<String> lKeys = null;
-                var baseKey = _HelperDll.RegistryFunctions.Regkind.HKLM;
+                var baseKey = _HelperDll.RegistryFunctions.Regkind.LocalMachine;
                 if (_HelperDll.RegistryFunctions.EnumSubKeys(baseKey, sRegPath, ref lKeys))
                 {
                     if (lKeys != null)
@@ -259,7 +259,7 @@ namespace _CSInstallWrapper
                 sRegPath = Path.Combine(sRegPath, oInstall.sRegistryName);
                 List<String> lVersions = new List<string>();
                 List<String> lKeys = null;
-                var baseKey = _HelperDll.RegistryFunctions.Regkind.HKLM;
+                var baseKey = _HelperDll.RegistryFunctions.Regkind.LocalMachine;
                 if (_HelperDll.RegistryFunctions.EnumSubKeys(baseKey, sRegPath, ref lKeys))
                 {
                     if (lKeys != null)
@@ -409,7 +409,7 @@ namespace _CSInstallWrapper
                 // the remaining part of the phaseout must not be changed
                 return true;
             }
-            var baseKey = _HelperDll.RegistryFunctions.Regkind.HKLM;
+            var baseKey = _HelperDll.RegistryFunctions.Regkind.LocalMachine;
             _HelperDll.RegistryFunctions.EnumSubKeys(baseKey, "Software\\Talnodor\\CASE\\_CASE-Package", out versions);
             _ConfigFile.InstalledObject oIResult;
 			if (_CommonInfo.CommonInfo.actuallyAvailableVersions.Contains("1.2"))
@@ -742,7 +742,7 @@ namespace _CSInstallWrapper
         {
             string sRp = Path.Combine(sRegPath, sRegistryName);
             List<string> lVersions = null;
-            _HelperDll.RegistryFunctions.Regkind baseKey = _HelperDll.RegistryFunctions.Regkind.HKLM;
+            _HelperDll.RegistryFunctions.Regkind baseKey = _HelperDll.RegistryFunctions.Regkind.LocalMachine;
             if (_HelperDll.RegistryFunctions.EnumSubKeys(baseKey, sRp, ref lVersions))
             {
                 if (lVersions != null)
@@ -912,7 +912,7 @@ namespace _CSInstallWrapper
                                                     {
                                                         string sKey = Path.Combine("Software\\Talnodor\\CASE-Monitor", s[1]);
                                                         string sVal = "";
-                                                        if (_HelperDll.RegistryFunctions.GetRegVal(_HelperDll.RegistryFunctions.Regkind.HKLM, sKey, "InstallPathWebServer", out sVal))
+                                                        if (_HelperDll.RegistryFunctions.GetRegVal(_HelperDll.RegistryFunctions.Regkind.LocalMachine, sKey, "InstallPathWebServer", out sVal))
                                                         {
                                                             if (Directory.Exists(sVal))
                                                             {

@@ -165,7 +165,7 @@ namespace _CSInstallWrapper
 
             this.rbCASEInteractive.Text = rbInstallCS.Text.Replace("CASE Suite", "CASE Interactive");
 
-            if (w.cfg.installationType == _ConfigFile.ConfigFileClass.InstallationType.StandaloneInstallable &&
+            if (w.cfg.installationType == _ConfigFile.ConfigFileClass.InstallationType.standalone &&
                 w.cfg.standaloneType == _ConfigFile.ConfigFileClass.StandaloneType.CASEExplorer)
             {
                 rbInstallCS.Text = rbInstallCS.Text.Replace("CASE Suite", w.cfg.sInstallationTitle);
@@ -197,13 +197,13 @@ namespace _CSInstallWrapper
 
             ps.progressBar1.Visible = false;
 
-            if (w.cfg.installationType == _ConfigFile.ConfigFileClass.InstallationType.StandaloneInstallable &&
+            if (w.cfg.installationType == _ConfigFile.ConfigFileClass.InstallationType.standalone &&
                 w.cfg.standaloneType == _ConfigFile.ConfigFileClass.StandaloneType.CASEExplorer)
             {
                 rbInstallCS.Text = rbInstallCS.Text.Replace("CASE Suite", w.cfg.sInstallationTitle);
             }
 
-            if (w.cfg.installationType == _ConfigFile.ConfigFileClass.InstallationType.StandaloneInstallable &&
+            if (w.cfg.installationType == _ConfigFile.ConfigFileClass.InstallationType.standalone &&
                 w.cfg.standaloneType == _ConfigFile.ConfigFileClass.StandaloneType.CASEExplorer)
             {
                 labelLanguage.Visible = false;
@@ -213,7 +213,7 @@ namespace _CSInstallWrapper
                 rbExploreCD.Location = new System.Drawing.Point(this.rbExploreCD.Location.X, this.rbCASEInteractive.Location.Y);
             }
             else
-            if (w.cfg.installationType == _ConfigFile.ConfigFileClass.InstallationType.StandaloneInstallable)
+            if (w.cfg.installationType == _ConfigFile.ConfigFileClass.InstallationType.standalone)
             {
                 rbInstallCS.Checked = true;
                 rbInstallCS.Visible = false;
@@ -316,7 +316,7 @@ namespace _CSInstallWrapper
 
             if (rbInstallCS.Checked)
             {
-                if (w.cfg.installationType == _ConfigFile.ConfigFileClass.InstallationType.StandaloneInstallable &&
+                if (w.cfg.installationType == _ConfigFile.ConfigFileClass.InstallationType.standalone &&
                     w.cfg.standaloneType == _ConfigFile.ConfigFileClass.StandaloneType.CASEExplorer)
                 {
                     ps.actualPage.m_sWantedPage = w.pdConfirm;
@@ -448,13 +448,13 @@ namespace _CSInstallWrapper
             w.m_sCaption = String.Format(s, w.cfg.sInstallationTitle);
             w.Text = w.m_sCaption;
 
-            if (w.cfg.installationType != _ConfigFile.ConfigFileClass.InstallationType.StandaloneInstallable ||
+            if (w.cfg.installationType != _ConfigFile.ConfigFileClass.InstallationType.standalone ||
                 w.cfg.standaloneType != _ConfigFile.ConfigFileClass.StandaloneType.CASEExplorer)
             {
                 
                     string sKey = "Software\\Talnodor\\CASE";
                     string sLic = (w.sLicenseCulture == "iv") ? "en" : w.sLicenseCulture;
-                    RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.HKLM, sKey, "InstallLanguage", sLic);
+                    RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, sKey, "InstallLanguage", sLic);
             }
         }
 

@@ -242,7 +242,7 @@ namespace _CSInstallWrapper
             }
 
 
-            if (w.cfg.installationType == _ConfigFile.ConfigFileClass.InstallationType.StandaloneInstallable &&
+            if (w.cfg.installationType == _ConfigFile.ConfigFileClass.InstallationType.standalone &&
                 w.cfg.standaloneType == _ConfigFile.ConfigFileClass.StandaloneType.CASEBasic)
             {
                 bool selectedCaseExplorerIsNotPresent = false;

@@ -45,9 +45,9 @@ namespace _CSInstallWrapper
 
 
             // selcted programms in 'PgmInformation'
-            if (w.cfg.standaloneType == ConfigFileClass.StandaloneType.INSTALLATION_WITH_CD
-                || w.cfg.standaloneType == ConfigFileClass.StandaloneType.INSTALL_ONLINE
-                || w.cfg.standaloneType == ConfigFileClass.StandaloneType.ONLY_REGISTRY_ENTRIES)
+            if (w.cfg.standaloneType == ConfigFileClass.StandaloneType.cd
+                || w.cfg.standaloneType == ConfigFileClass.StandaloneType.singleFile
+                || w.cfg.standaloneType == ConfigFileClass.StandaloneType.singleFileLight)
             {
                 // do not overwrite uninstallTasks from Select Language
                 w.uninstallTasks.Clear();
@@ -69,7 +69,7 @@ namespace _CSInstallWrapper
 
             foreach (InstallableObject pgm in w.cfg.installablePrograms)
             {
-                if (pgm.sGuid != null && pgm.sGuid.Length > 0 && pgm.kindOfFeature == InstallableObject.KindOfFeature.PROGRAM && !pgm.sInternalName.StartsWith("CASEBasis"))
+                if (pgm.sGuid != null && pgm.sGuid.Length > 0 && pgm.kindOfFeature == InstallableObject.KindOfFeature.commonProgram && !pgm.sInternalName.StartsWith("CASEBasis"))
                 {
                     if (dict.ContainsKey(pgm.sGuid))
                     {
@@ -145,9 +145,9 @@ namespace _CSInstallWrapper
             }
 
             // Standalone
-            if (w.cfg.standaloneType == ConfigFileClass.StandaloneType.INSTALLATION_WITH_CD
-                || w.cfg.standaloneType == ConfigFileClass.StandaloneType.INSTALL_ONLINE
-                || w.cfg.standaloneType == ConfigFileClass.StandaloneType.ONLY_REGISTRY_ENTRIES)
+            if (w.cfg.standaloneType == ConfigFileClass.StandaloneType.cd
+                || w.cfg.standaloneType == ConfigFileClass.StandaloneType.singleFile
+                || w.cfg.standaloneType == ConfigFileClass.StandaloneType.singleFileLight)
             {
                 w.installTasks.Clear();
                 foreach (InstallableObject pgm in w.cfg.installablePrograms)
@@ -178,7 +178,7 @@ namespace _CSInstallWrapper
             {
                 InstallableObject pgm = w.cfg.installablePrograms[i];
 
-                if (pgm.kindOfFeature != InstallableObject.KindOfFeature.PROGRAM
+                if (pgm.kindOfFeature != InstallableObject.KindOfFeature.commonProgram
                     && pgm.pgmList != null
                     && pgm.isSelected)
                 {
@@ -208,7 +208,7 @@ namespace _CSInstallWrapper
                 {
                     InstallableObject pgm = w.cfg.installablePrograms[i];
 
-                    if (pgm.kindOfFeature != InstallableObject.KindOfFeature.PROGRAM
+                    if (pgm.kindOfFeature != InstallableObject.KindOfFeature.commonProgram
                         && pgm.isSelected
                         && pgm.commonPgmList != null)
                     {
@@ -264,7 +264,7 @@ namespace _CSInstallWrapper
 
                 foreach (InstallableObject pgm in w.cfg.installablePrograms)
                 {
-                    if (pgm.kindOfFeature == InstallableObject.KindOfFeature.PROGRAM
+                    if (pgm.kindOfFeature == InstallableObject.KindOfFeature.commonProgram
                         && pgm.isSelected)
                     {
                         switch (pgm.sInternalName)
@@ -668,7 +668,7 @@ namespace _CSInstallWrapper
                 }
             }
 
-            if (w.cfg.installationType == ConfigFileClass.InstallationType.REGISTRY_ONLY && w.cfg.standaloneType ==  ConfigFileClass.StandaloneType.ONLY_REGISTRY_ENTRIES)
+            if (w.cfg.installationType == ConfigFileClass.InstallationType.REGISTRY_ONLY && w.cfg.standaloneType ==  ConfigFileClass.StandaloneType.singleFileLight)
             {
                 ps.actualPage.m_sWantedPage = w.pdInstall;
                 return false;
@@ -727,7 +727,7 @@ namespace _CSInstallWrapper
 
         public override bool OnPageLeave()
         {
-            if (w.cfg.installationType == ConfigFileClass.InstallationType.REGISTRY_ONLY && w.cfg.standaloneType == ConfigFileClass.StandaloneType.ONLY_REGISTRY_ENTRIES)
+            if (w.cfg.installationType == ConfigFileClass.InstallationType.REGISTRY_ONLY && w.cfg.standaloneType == ConfigFileClass.StandaloneType.singleFileLight)
             {
                 ps.actualPage.m_sWantedPage = w.pdInstall;
             }

@@ -1,0 +1,53 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace _CSInstallWrapper
+{
+	/// <summary>
+	/// Base of all wizard pages: a page without header (Entry, Done); the page area is panelDialogs.
+	/// </summary>
+	public class PropertyPageEmpty : UserControl
+	{
+		public string m_sName = "";
+		public PropertyPageEmpty m_sWantedPage;                  // Page shown after Next (set by the page)
+		public Panel panelDialogs;
+
+		public PropertyPageEmpty()
+		{
+			panelDialogs = new Panel();
+			panelDialogs.Name = "panelDialogs";
+			panelDialogs.Location = new Point(0, 0);
+			panelDialogs.Size = new Size(500, 310);
+			Size = new Size(500, 310);
+			Controls.Add(panelDialogs);
+		}
+
+		public virtual void SetUICulture()
+		{
+		}
+
+		public virtual bool OnPageActivate()
+		{
+			return true;
+		}
+
+		public virtual bool OnAfterActivation()
+		{
+			return true;
+		}
+
+		public virtual bool OnPageLeave()
+		{
+			return true;
+		}
+
+		/// <summary>
+		/// Cancel pressed; false: the sheet asks whether to cancel the installation.
+		/// </summary>
+		public virtual bool AskCancel()
+		{
+			return false;
+		}
+	}
+}
