@@ -781,9 +781,9 @@ namespace _CSInstallWrapper
 							w.Log("ImportLibrary selected by the user.");
 							// start SLibSynControls.dll to import the shared libraries
 							try {
-								string strLibraryImporterAssemblyPath = Path.Combine(w.m_sInstallFolderPrograms, @"CASE-Suite\SLibSynControls.dll");
+								string strLibraryImporterAssemblyPath = Path.Combine(w.m_sInstallFolderPrograms, @"CASE-Suite/SLibSynControls.dll");
 								if (!File.Exists(strLibraryImporterAssemblyPath)) {
-									strLibraryImporterAssemblyPath = Path.Combine(w.m_sInstallFolderPrograms, @"CASE-Suite4\SLibSynControls.dll");
+									strLibraryImporterAssemblyPath = Path.Combine(w.m_sInstallFolderPrograms, @"CASE-Suite4/SLibSynControls.dll");
 								}
 
 								if (File.Exists(strLibraryImporterAssemblyPath)) {

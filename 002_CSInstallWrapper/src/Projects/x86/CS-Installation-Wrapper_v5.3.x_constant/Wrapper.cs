@@ -490,11 +490,11 @@ namespace _CSInstallWrapper
             {
                 foreach (var version in subKeys)
                 {
-                    if (version== "_CASE-Package")
+                    if (version.ToLower()== "_case-package")
                     {
                         continue;
                     }
-                    if (version== "Tools")
+                    if (version.ToLower()== "tools")
                     {
                         continue;
                     }
@@ -587,19 +587,19 @@ namespace _CSInstallWrapper
                 {
                     foreach (var version in subKeys)
                     {
-                        if (version== "_CASE-Package")
+                        if (version.ToLower()== "_case-package")
                         {
                             continue;
                         }
-                        if (version== "Tools")
+                        if (version.ToLower()== "tools")
                         {
                             continue;
                         }
-                        if (version== "novaVPort")
+                        if (version.ToLower()== "novavport")
                         {
                             continue;
                         }
-                        if (version.StartsWith("VirtualPort"))
+                        if (version.ToLower().StartsWith("virtualport"))
                         {
                             continue;
                         }
