@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
@@ -18,7 +19,7 @@ namespace CSInstallWrapper.Tests
 		[DllImport("__Internal")]
 		private static extern int mono_runtime_set_main_args(int argc, string[] argv);
 
-		public const string Root = "/tmp/cswrapper-tests";
+		public static string Root = Path.GetDirectoryName(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") ?? "/etc");
 		public static string Folder;                                   // the CD: <Folder>/wrapper/CSConfig.xml
 
 		public static string Example
@@ -37,10 +38,10 @@ namespace CSInstallWrapper.Tests
 		/// </summary>
 		public static string New(string sFind = null, string sReplace = null)
 		{
-			if (!(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") ?? "").StartsWith(Root))
+			if (!Root.StartsWith("/tmp/"))
 				throw new InvalidOperationException("the tests need their own registry: run them with test.runsettings");
 			Registry.LocalMachine.DeleteSubKeyTree("Software", false);
-			foreach (string sDir in new string[] { Path.GetTempPath(), Path.Combine(Root, "programs"), Path.Combine(Root, "libraries"), Path.Combine(Root, "cd") })
+			foreach (string sDir in new string[] { Path.GetTempPath(), Path.Combine(Root, "programs"), Path.Combine(Root, "libraries"), Path.Combine(Root, "cd"), Path.Combine(Root, "CASE-Suite-Libraries") })
 			{
 				if (Directory.Exists(sDir))
 					Directory.Delete(sDir, true);
@@ -48,9 +49,21 @@ namespace CSInstallWrapper.Tests
 			}
 			Folder = Path.Combine(Root, "cd");
 			Copy(Path.Combine(Example, "cd"), Folder);
-			string sInstaller = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Installer.exe");
+			string sBin = AppDomain.CurrentDomain.BaseDirectory;
 			foreach (string sPackage in Directory.GetFiles(Path.Combine(Folder, "packages"), "package.xml", SearchOption.AllDirectories))
-				File.Copy(sInstaller, Path.Combine(Path.GetDirectoryName(sPackage), "setup.exe"));
+				File.Copy(Path.Combine(sBin, "Installer.exe"), Path.Combine(Path.GetDirectoryName(sPackage), "setup.exe"));
+			File.Copy(Path.Combine(sBin, "SLibSynControls.dll"), Path.Combine(Folder, "packages/casesuite/SLibSynControls.dll"));
+			Copy(Path.Combine(Example, "CASE-Suite-Libraries"), Path.Combine(Root, "CASE-Suite-Libraries"));
+			// msiexec.exe and shutdown.exe of the host: the stand-ins on PATH
+			string sPath = Path.Combine(Root, "bin");
+			Directory.CreateDirectory(sPath);
+			foreach (string[] s in new string[][] { new string[] { "msiexec.exe", "Installer.exe" }, new string[] { "shutdown.exe", "shutdown.exe" } })
+			{
+				File.WriteAllText(Path.Combine(sPath, s[0]), "#!/bin/sh\nexec mono \"" + Path.Combine(sBin, s[1]) + "\" \"$@\"\n");
+				Process.Start("chmod", "+x \"" + Path.Combine(sPath, s[0]) + "\"").WaitForExit();
+			}
+			if (!Environment.GetEnvironmentVariable("PATH").StartsWith(sPath))
+				Environment.SetEnvironmentVariable("PATH", sPath + ":" + Environment.GetEnvironmentVariable("PATH"));
 			if (sFind != null)
 			{
 				string sConfig = Path.Combine(Folder, "wrapper/CSConfig.xml");
