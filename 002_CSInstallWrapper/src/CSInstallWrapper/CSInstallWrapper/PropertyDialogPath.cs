@@ -225,6 +225,8 @@ namespace _CSInstallWrapper
 				System.Collections.Generic.List<Process> processList = new  System.Collections.Generic.List<Process>();
 				foreach(Process p in System.Diagnostics.Process.GetProcesses())
 				{
+					try
+					{
 					if(p.ProcessName == "ntvdm")
 					{
 						if(p.MainWindowTitle.ToLower().Contains("case_hwc"))
@@ -234,6 +236,8 @@ namespace _CSInstallWrapper
 					}
 					else
 						processList.Add(p);
+					}
+					catch(Exception){}  // Mono reads the name only now: the process may have ended
 				}
 				activeProcesses.Clear();
                 foreach (Process p in processList)
