@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Xunit;
 using Microsoft.Win32;
 
+using _HelperDll;
 using _CSInstallWrapper;
 
 namespace CSInstallWrapper.Tests
@@ -18,9 +19,25 @@ namespace CSInstallWrapper.Tests
 			return (T)page.Controls.Find(sName, true)[0];
 		}
 
+		/// <summary>
+		/// The wizard started; the log of the one before is closed: under Mono, Application.Exit (DoClose)
+		/// raises no FormClosed, so a wizard that closed itself keeps InstallLog.txt open.
+		/// </summary>
+		private static Wrapper Start(params string[] args)
+		{
+			try
+			{
+				((Wrapper)Helper.Logger).CloseLog();
+			}
+			catch (Exception)
+			{
+			}
+			return TestCD.Start(args);
+		}
+
 		private static Wrapper ToPath(params string[] args)
 		{
-			Wrapper w = TestCD.Start(args);
+			Wrapper w = Start(args);
 			TestCD.Next(w);
 			WizardTests.Check(w.pdLicence, "rbAccept");
 			TestCD.Next(w);
@@ -43,7 +60,7 @@ namespace CSInstallWrapper.Tests
 		{
 			CultureInfo culture = Thread.CurrentThread.CurrentUICulture;
 			TestCD.New();
-			Wrapper w = TestCD.Start();
+			Wrapper w = Start();
 			try
 			{
 				ComboBox cbLanguage = Find<ComboBox>(w.pdEntry, "cbLanguage");
@@ -72,7 +89,6 @@ namespace CSInstallWrapper.Tests
 			string sKey = @"HKEY_LOCAL_MACHINE\Software\Talnodor\CASE";
 			string[] folders = { Path.Combine(TestCD.Root, "programs"), Path.Combine(TestCD.Root, "libraries") };
 			string sDefaultLib = Path.Combine(TestCD.Root, "default-libraries");
-			string sDirectory = Environment.CurrentDirectory;
 			Wrapper w = null;
 			try
 			{
@@ -97,7 +113,7 @@ namespace CSInstallWrapper.Tests
 			}
 			finally
 			{
-				Environment.CurrentDirectory = sDirectory;
+				Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
 				TestCD.Close(w);
 			}
 		}
