@@ -19,25 +19,9 @@ namespace CSInstallWrapper.Tests
 			return (T)page.Controls.Find(sName, true)[0];
 		}
 
-		/// <summary>
-		/// The wizard started; the log of the one before is closed: under Mono, Application.Exit (DoClose)
-		/// raises no FormClosed, so a wizard that closed itself keeps InstallLog.txt open.
-		/// </summary>
-		private static Wrapper Start(params string[] args)
-		{
-			try
-			{
-				((Wrapper)Helper.Logger).CloseLog();
-			}
-			catch (Exception)
-			{
-			}
-			return TestCD.Start(args);
-		}
-
 		private static Wrapper ToPath(params string[] args)
 		{
-			Wrapper w = Start(args);
+			Wrapper w = TestCD.Start(args);
 			TestCD.Next(w);
 			WizardTests.Check(w.pdLicence, "rbAccept");
 			TestCD.Next(w);
@@ -60,7 +44,7 @@ namespace CSInstallWrapper.Tests
 		{
 			CultureInfo culture = Thread.CurrentThread.CurrentUICulture;
 			TestCD.New();
-			Wrapper w = Start();
+			Wrapper w = TestCD.Start();
 			try
 			{
 				ComboBox cbLanguage = Find<ComboBox>(w.pdEntry, "cbLanguage");

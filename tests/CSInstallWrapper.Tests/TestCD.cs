@@ -41,6 +41,7 @@ namespace CSInstallWrapper.Tests
 			if (!Root.StartsWith("/tmp/"))
 				throw new InvalidOperationException("the tests need their own registry: run them with test.runsettings");
 			Registry.LocalMachine.DeleteSubKeyTree("Software", false);
+			Environment.CurrentDirectory = Root;                           // the Install page went into a package folder
 			foreach (string sDir in new string[] { Path.GetTempPath(), Path.Combine(Root, "programs"), Path.Combine(Root, "libraries"), Path.Combine(Root, "cd"), Path.Combine(Root, "CASE-Suite-Libraries") })
 			{
 				if (Directory.Exists(sDir))
@@ -135,6 +136,7 @@ namespace CSInstallWrapper.Tests
 
 		public static void Close(Wrapper w)
 		{
+			w.CloseLog();                                                  // Mono: Application.Exit raises no FormClosed
 			w.Close();
 			w.Dispose();
 			Environment.ExitCode = 0;
