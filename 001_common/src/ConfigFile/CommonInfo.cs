@@ -829,7 +829,7 @@ namespace _CommonInfo
                     {
                         GetInstallDetails(Path.Combine(sRegKey, "tools"), oInstallable);
                     }
-                    else if (sKey.IndexOf(oInstallable.sRegistryName) >= 0)
+                    else if (sKey.ToLower().IndexOf(oInstallable.sRegistryName.ToLower()) >= 0)
                     {
                         regPath = Path.Combine(sRegKey, sKey);
 
