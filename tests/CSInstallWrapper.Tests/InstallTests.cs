@@ -26,7 +26,7 @@ namespace CSInstallWrapper.Tests
 			((CheckBox)Find(w.pdPath, "checkBoxInstallSBALib")).Checked = Array.IndexOf(features, "CASESuite_5.3") >= 0;
 			TestCD.Next(w);
 			TestCD.Next(w);
-			foreach (CheckBox cb in w.pdFeatures.Controls.Find("panelFeatures", true)[0].Controls)
+			foreach (CheckBox cb in Find(w.pdFeatures, "panelFeatures").Controls)
 				cb.Checked = Array.IndexOf(features, ((InstallableObject)cb.Tag).sInternalName) >= 0;
 			TestCD.Next(w);
 			Assert.Same(w.pdConfirm, w.ps.actualPage);
@@ -77,7 +77,7 @@ namespace CSInstallWrapper.Tests
 				Assert.Null(Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\Microsoft\Windows\CurrentVersion\RunOnce", "CSWrapper", null));
 				Assert.False(Find(w.pdInstall, "labelPleaseWait").Visible);
 				Assert.True(Find(w.pdDone, "labelReboot").Visible && Find(w.pdDone, "checkBoxNoRestart").Visible);   // VC2015Redist: delayed
-				Assert.StartsWith("Thank you", Find(w.pdDone, "labelThanks").Text);
+				Assert.Contains(w.cfg.sInstallationTitle, Find(w.pdDone, "labelThanks").Text);
 				TestCD.Next(w);
 				Assert.Equal(0, Environment.ExitCode);
 				Assert.True(w.doDelayedReboot);
@@ -100,7 +100,7 @@ namespace CSInstallWrapper.Tests
 				Assert.Same(w.pdInstall, w.ps.actualPage);                         // waits for Next
 				ListViewItem row = ((ListView)Find(w.pdInstall, "listViewCase")).Items[1];
 				Assert.Equal(Color.Red, row.SubItems[1].BackColor);
-				Assert.StartsWith("Error: ", row.SubItems[2].Text);
+				Assert.EndsWith("(67)", row.SubItems[2].Text);                      // the installer's exit code
 				Assert.Equal(1, w.nErrorsInstall);
 				Assert.Null(Registry.GetValue(CASE + @"Tools\CASE-HWC\5.3", "ProductCode", null));
 				TestCD.Next(w);
