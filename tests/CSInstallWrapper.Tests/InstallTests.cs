@@ -43,19 +43,6 @@ namespace CSInstallWrapper.Tests
 			return w.cfg.installablePrograms.Find(o => o.sInternalName == sName);
 		}
 
-		// Application.Exit does not raise FormClosed under Mono: a wizard that ended so keeps its log open
-		public InstallTests()
-		{
-			if (Helper.Logger is Wrapper)
-				((Wrapper)Helper.Logger).CloseLog();
-		}
-
-		private static void Close(Wrapper w)
-		{
-			w.CloseLog();
-			TestCD.Close(w);
-		}
-
 		[Fact]
 		public void InstallPageRunsEachPackageAndDoneClosesWithZero()
 		{
@@ -84,7 +71,7 @@ namespace CSInstallWrapper.Tests
 			}
 			finally
 			{
-				Close(w);
+				TestCD.Close(w);
 			}
 		}
 
@@ -111,7 +98,7 @@ namespace CSInstallWrapper.Tests
 			}
 			finally
 			{
-				Close(w);
+				TestCD.Close(w);
 			}
 		}
 
@@ -141,7 +128,7 @@ namespace CSInstallWrapper.Tests
 			}
 			finally
 			{
-				Close(w);
+				TestCD.Close(w);
 			}
 		}
 
@@ -162,7 +149,7 @@ namespace CSInstallWrapper.Tests
 			}
 			finally
 			{
-				Close(w);
+				TestCD.Close(w);
 			}
 			File.Delete(sManual);
 			w = ToConfirm("CASE-Docu_5.3");
@@ -176,7 +163,7 @@ namespace CSInstallWrapper.Tests
 			}
 			finally
 			{
-				Close(w);
+				TestCD.Close(w);
 			}
 		}
 
