@@ -6,7 +6,6 @@ using Xunit;
 using Microsoft.Win32;
 
 using _ConfigFile;
-using _HelperDll;
 using _CSInstallWrapper;
 
 namespace CSInstallWrapper.Tests
