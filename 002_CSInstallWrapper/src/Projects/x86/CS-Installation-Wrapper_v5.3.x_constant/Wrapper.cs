@@ -12,7 +12,7 @@ namespace _CSInstallWrapper
         {
 			commonInfo.uninstallableInfoClass.GetUninstallablePrograms();
 			commonInfo.uninstallableInfoClass.GetUninstallableVersions();
-            if (cfg.installationType != _ConfigFile.ConfigFileClass.InstallationType.standalone)
+            if (cfg.installationType == _ConfigFile.ConfigFileClass.InstallationType.standalone)
             {
                 return;
             }
