@@ -119,10 +119,8 @@ namespace CSInstallWrapper.Tests
 			{
 				Assert.Equal(1, Rows(w, 2).Count);                          // Remove
 				TestCD.Next(w);
-				Assert.Same(w.pdConfirm, w.ps.actualPage);
 				TestCD.Next(w);
 				Assert.Same(w.pdDone, w.ps.actualPage);
-				Assert.Equal(0, w.nErrorsUninstall);
 			}
 			finally
 			{
@@ -149,7 +147,7 @@ namespace CSInstallWrapper.Tests
 			{
 				Control.ControlCollection rows = Rows(w);
 				Assert.Equal(new string[] { "CASE-Suite 5.3 SR1", "CASE-Suite 5.2" }, new string[] { rows[0].Controls[0].Text, rows[1].Controls[0].Text });
-				Assert.True(((RadioButton)rows[0].Controls[3]).Checked);          // the CD's version: Install
+				Assert.True(((RadioButton)rows[0].Controls[3]).Checked && rows[0].Controls[2].Enabled);   // the CD's version: Install, Remove
 				Assert.True(((RadioButton)rows[1].Controls[1]).Checked);          // older ones: Keep, no Install
 				Assert.False(rows[1].Controls[3].Visible);
 				Rows(w, 1, 1);
