@@ -45,7 +45,7 @@ namespace CSInstallWrapper.Tests
 		/// </summary>
 		private static Wrapper ToVersionManagement()
 		{
-			Wrapper w = Start(TestCD.Folders());
+			Wrapper w = TestCD.Start(TestCD.Folders());
 			TestCD.Next(w);
 			WizardTests.Check(w.pdLicence, "rbAccept");
 			for (int i = 0; i < 4; i++)
@@ -65,33 +65,6 @@ namespace CSInstallWrapper.Tests
 			return rows;
 		}
 
-		/// <summary>
-		/// A silent run ends by Application.Exit, which under Mono closes the form without FormClosed, so its log stays open
-		/// and would stop the next start: these close it, before a start (a run of another test) and after a run.
-		/// </summary>
-		private static Wrapper Start(params string[] args)
-		{
-			CloseLog(_HelperDll.Helper.Logger as Wrapper);
-			return TestCD.Start(args);
-		}
-
-		private static void Close(Wrapper w)
-		{
-			CloseLog(w);
-			TestCD.Close(w);
-		}
-
-		private static void CloseLog(Wrapper w)
-		{
-			try
-			{
-				w.CloseLog();
-			}
-			catch (NullReferenceException)
-			{
-			}
-		}
-
 		private static string Names(List<InstallableObject> tasks)
 		{
 			return string.Join(" ", tasks.ConvertAll(o => o.sInternalName + (o.doRegistryOnly ? "(registry)" : "")));
@@ -101,8 +74,8 @@ namespace CSInstallWrapper.Tests
 		public void ASecondRunReinstallsTheInstalledVersionAndRemoveLeavesNoTrace()
 		{
 			TestCD.New();
-			Close(Start(Silent));
-			Wrapper w = Start(Silent);                               // Install for the installed version
+			TestCD.Close(TestCD.Start(Silent));
+			Wrapper w = TestCD.Start(Silent);                               // Install for the installed version
 			try
 			{
 				Assert.Equal(Wrapper.ErrorCondition.finishSuccess, w.errorCondition);
@@ -112,7 +85,7 @@ namespace CSInstallWrapper.Tests
 			}
 			finally
 			{
-				Close(w);
+				TestCD.Close(w);
 			}
 			w = ToVersionManagement();
 			try
@@ -124,7 +97,7 @@ namespace CSInstallWrapper.Tests
 			}
 			finally
 			{
-				Close(w);
+				TestCD.Close(w);
 			}
 			Assert.Null(Registry.GetValue(Uninstall + Suite53, "DisplayName", null));
 			Assert.Null(Registry.GetValue(Uninstall + Hwc53, "DisplayName", null));
@@ -166,7 +139,7 @@ namespace CSInstallWrapper.Tests
 			}
 			finally
 			{
-				Close(w);
+				TestCD.Close(w);
 			}
 		}
 
@@ -174,7 +147,7 @@ namespace CSInstallWrapper.Tests
 		public void UninstallRemovesAProductThroughTheInstallerAndTrimsTheReferencesOfAKeptVersion()
 		{
 			NewWith52();
-			Close(Start(Silent));
+			TestCD.Close(TestCD.Start(Silent));
 			Product(Hwc52, "5.2.0.0");
 			Registry.SetValue(CASE + @"\_CASE-Package\5.2", "Name", "5.2");
 			Registry.SetValue(CASE + @"\CASE-Suite\5.3", "Package", "5.3;5.2");  // the suite program serves 5.2 too
@@ -191,7 +164,7 @@ namespace CSInstallWrapper.Tests
 			}
 			finally
 			{
-				Close(w);
+				TestCD.Close(w);
 			}
 			Assert.Null(Registry.GetValue(Uninstall + Hwc53, "DisplayName", null));
 			Assert.False(File.Exists(Path.Combine(TestCD.Root, "programs/CASE-Tools/CASE-HWC/CASE_HWC.exe")));
@@ -211,7 +184,7 @@ namespace CSInstallWrapper.Tests
 			Registry.SetValue(CASE + @"\_CASE-Package\5.4", "Name", "5.4");
 			Registry.SetValue(CASE + @"\Tools\CASE-HWC\5.4", "ProductCode", Hwc53);
 			Registry.SetValue(CASE + @"\Tools\CASE-HWC\5.4", "InstallPath", sHwc);
-			Wrapper w = Start(Silent);
+			Wrapper w = TestCD.Start(Silent);
 			try
 			{
 				Assert.Equal(Wrapper.ErrorCondition.finishSuccess, w.errorCondition);
@@ -219,7 +192,7 @@ namespace CSInstallWrapper.Tests
 			}
 			finally
 			{
-				Close(w);
+				TestCD.Close(w);
 			}
 			Assert.False(File.Exists(Path.Combine(sHwc, "CASE_HWC.exe")));                  // its setup did not run
 			Assert.Equal("5.4;5.3", Registry.GetValue(CASE + @"\Tools\CASE-HWC\5.4", "Package", null));
@@ -257,7 +230,7 @@ namespace CSInstallWrapper.Tests
 			finally
 			{
 				timer.Dispose();
-				Close(w);
+				TestCD.Close(w);
 			}
 			Assert.Equal("5.3.0.0", Registry.GetValue(Uninstall + Hwc53, "DisplayVersion", null));       // not uninstalled after the cancel
 		}
