@@ -894,6 +894,7 @@ namespace _CSInstallWrapper
 			{
 				if (HasToExit())
 				{
+					Close();                                        // Mono's Application.Exit raises no FormClosed (the log stays open)
 					Application.Exit();
 				}
 			}
