@@ -324,10 +324,14 @@ namespace _CSInstallWrapper
 					XmlDocument rebootDoc = new XmlDocument();
 					string fullPath = Path.Combine(System.IO.Path.GetTempPath(), "reboot.xml");
 					rebootDoc.Load(@fullPath);
+					cfg.installablePrograms.ForEach(delegate(InstallableObject o) { o.isSelected = false; });
 					ReadRebootFile(rebootDoc);
+					sActualCulture = sInstallationUICulture;
 					CultureInfo locCulture = new CultureInfo(sInstallationUICulture);
 					Thread.CurrentThread.CurrentUICulture = locCulture;
 					SetAllTextsToSelectedLanguage(sInstallationUICulture);
+					installTasks = cfg.installablePrograms.FindAll(delegate(InstallableObject o) { return o.isSelected; });
+					ps.ShowPage(pdConfirm);
 				}
 				catch (Exception ex)
 				{
