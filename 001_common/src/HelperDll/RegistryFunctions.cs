@@ -81,7 +81,7 @@ namespace _HelperDll
 
 		private static bool EnumSubKeys(Regkind kind, RegistryView view, string sKey, out string[] subKeys)
 		{
-			subKeys = new string[0];
+			subKeys = null;
 			try
 			{
 				using (RegistryKey oKey = OpenKey(kind, view, sKey, false))
@@ -93,11 +93,11 @@ namespace _HelperDll
 			catch (Exception)
 			{
 			}
-			return subKeys.Length > 0;
+			return subKeys != null && subKeys.Length > 0;
 		}
 
 		/// <summary>
-		/// The names of the sub keys; false when the key does not exist or has no sub key.
+		/// The names of the sub keys (null when the key does not exist); false when there is none.
 		/// </summary>
 		public static bool EnumSubKeys(Regkind kind, string sKey, out string[] subKeys)
 		{
@@ -108,7 +108,7 @@ namespace _HelperDll
 		{
 			string[] sNames;
 			bool blFound = EnumSubKeys(kind, RegistryView.Default, sKey, out sNames);
-			subKeys = new List<string>(sNames);
+			subKeys = sNames == null ? null : new List<string>(sNames);
 			return blFound;
 		}
 
@@ -125,14 +125,14 @@ namespace _HelperDll
 			string[] sNames32, sNames64;
 			EnumSubKeys(kind, RegistryView.Registry32, sKey, out sNames32);
 			EnumSubKeys(kind, RegistryView.Registry64, sKey, out sNames64);
-			List<string> lNames = new List<string>(sNames32);
-			foreach (string sName in sNames64)
+			List<string> lNames = new List<string>(sNames32 ?? new string[0]);
+			foreach (string sName in sNames64 ?? new string[0])
 			{
 				if (!lNames.Exists(s => string.Equals(s, sName, StringComparison.OrdinalIgnoreCase)))
 					lNames.Add(sName);
 			}
-			subKeys = lNames.ToArray();
-			return subKeys.Length > 0;
+			subKeys = sNames32 == null && sNames64 == null ? null : lNames.ToArray();
+			return lNames.Count > 0;
 		}
 
 		public static RegistryKey GetRegKey(Regkind kind, string sKey)
