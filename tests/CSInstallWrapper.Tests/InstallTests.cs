@@ -18,10 +18,7 @@ namespace CSInstallWrapper.Tests
 		// profile, these features checked: on the Confirm page
 		private static Wrapper ToConfirm(params string[] features)
 		{
-			Wrapper w = TestCD.Start(TestCD.Folders("/profile=Custom"));
-			TestCD.Next(w);
-			WizardTests.Check(w.pdLicence, "rbAccept");
-			TestCD.Next(w);
+			Wrapper w = TestCD.ToPath(TestCD.Folders("/profile=Custom"));
 			((CheckBox)Find(w.pdPath, "checkBoxInstallSBALib")).Checked = Array.IndexOf(features, "CASESuite_5.3") >= 0;
 			TestCD.Next(w);
 			TestCD.Next(w);

@@ -19,16 +19,6 @@ namespace CSInstallWrapper.Tests
 			return (T)page.Controls.Find(sName, true)[0];
 		}
 
-		private static Wrapper ToPath(params string[] args)
-		{
-			Wrapper w = TestCD.Start(args);
-			TestCD.Next(w);
-			WizardTests.Check(w.pdLicence, "rbAccept");
-			TestCD.Next(w);
-			Assert.Same(w.pdPath, w.ps.actualPage);
-			return w;
-		}
-
 		private static string[] Folders(Wrapper w)
 		{
 			return new string[] { Find<TextBox>(w.pdPath, "textEditorPath").Text, Find<TextBox>(w.pdPath, "textBoxPathLib").Text };
@@ -79,19 +69,19 @@ namespace CSInstallWrapper.Tests
 				TestCD.New("<Banner>", "<LibraryRoot>" + sDefaultLib + "</LibraryRoot><Banner>");
 				Registry.SetValue(sKey, "InstallPath", "/old/programs");
 				Registry.SetValue(sKey, "LibraryPath", "/old/libraries");
-				w = ToPath(TestCD.Folders());
+				w = TestCD.ToPath(TestCD.Folders());
 				Assert.Equal(folders, Folders(w));
 				TestCD.Next(w);
 				Assert.Same(w.pdProfile, w.ps.actualPage);
 				Assert.Equal(folders, new[] { Registry.GetValue(sKey, "InstallPath", null), Registry.GetValue(sKey, "LibraryPath", null) });
 				Assert.True(Directory.Exists(Path.Combine(folders[1], "Packages/LibraryImport")));
 				TestCD.Close(w);
-				w = ToPath();
+				w = TestCD.ToPath();
 				Assert.Equal(folders, Folders(w));
 				TestCD.Close(w);
 				TestCD.New("<Banner>", "<LibraryRoot>" + sDefaultLib + "</LibraryRoot><Banner>");
 				Environment.CurrentDirectory = TestCD.Root;                                 // Mono: no Program Files, "\Talnodor" is relative
-				w = ToPath();
+				w = TestCD.ToPath();
 				Assert.EndsWith(@"\Talnodor", Folders(w)[0]);
 				Assert.Equal(sDefaultLib, Folders(w)[1]);
 			}
@@ -106,7 +96,7 @@ namespace CSInstallWrapper.Tests
 		public void ProfilesSelectTheirFeaturesAndConfirmAddsTheCommonProgramOneNeeds()
 		{
 			TestCD.New();
-			Wrapper w = ToPath(TestCD.Folders());
+			Wrapper w = TestCD.ToPath(TestCD.Folders());
 			try
 			{
 				TestCD.Next(w);

@@ -128,6 +128,19 @@ namespace CSInstallWrapper.Tests
 			return argv;
 		}
 
+		/// <summary>
+		/// The wizard started and gone on to the Path page, the licence accepted.
+		/// </summary>
+		public static Wrapper ToPath(params string[] args)
+		{
+			Wrapper w = Start(args);
+			Next(w);
+			WizardTests.Check(w.pdLicence, "rbAccept");
+			Next(w);
+			Xunit.Assert.Same(w.pdPath, w.ps.actualPage);
+			return w;
+		}
+
 		public static void Next(Wrapper w)
 		{
 			w.ps.PressButton(PropertySheet.Buttons.btNEXT);

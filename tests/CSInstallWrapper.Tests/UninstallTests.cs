@@ -45,11 +45,9 @@ namespace CSInstallWrapper.Tests
 		/// </summary>
 		private static Wrapper ToVersionManagement()
 		{
-			Wrapper w = TestCD.Start(TestCD.Folders());
-			TestCD.Next(w);
-			WizardTests.Check(w.pdLicence, "rbAccept");
-			for (int i = 0; i < 4; i++)
-				TestCD.Next(w);                                           // Path, Profile, Extended options, Version management
+			Wrapper w = TestCD.ToPath(TestCD.Folders());
+			for (int i = 0; i < 3; i++)
+				TestCD.Next(w);                                           // Profile, Extended options, Version management
 			Assert.Same(w.pdVersionManagement, w.ps.actualPage);
 			return w;
 		}
