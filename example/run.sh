@@ -109,12 +109,15 @@ export XDG_CONFIG_HOME=$state/config
 export CSWRAPPER_SHUTDOWN_LOG=${CSWRAPPER_SHUTDOWN_LOG:-$state/shutdown.log}
 export PATH=$work/bin:$PATH
 
-# Mono has no Program Files: until the wizard has written Software\Talnodor\CASE (its Path page does),
-# propose folders in the state; later runs take the folders from the registry, as on Windows.
+# Mono has no Program Files: until the wizard has written InstallPath to Software\Talnodor\CASE (its Path
+# page does), propose folders in the state; later runs take the folders from the registry, as on Windows.
 args=("-root:$cd_dir")
-if [ ! -d "$MONO_REGISTRY_PATH/LocalMachine/software/talnodor/case" ]; then
+if ! grep -qs '"InstallPath"' "$MONO_REGISTRY_PATH/LocalMachine/software/talnodor/case/values.xml"; then
   args+=("-DestinationRootFolder:$state/programs" "-LibraryRootFolder:$state/libraries")
 fi
+
+# Windows always has a UI language; where the environment names none, the wizard starts in English.
+case "${LANG:-C}" in C|C.*|POSIX) export LANG=en_US.UTF-8 ;; esac
 
 cd "$work"
 set +e

@@ -122,6 +122,7 @@ namespace CSInstallWrapper.Tests
 				TestCD.Close(w);
 				Thread.CurrentThread.CurrentUICulture = culture;
 			}
+			Assert.Contains("/L1031 /s", SilentTests.Log());                                     // the packages in the recorded language
 		}
 	}
 }

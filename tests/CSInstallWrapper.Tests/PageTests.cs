@@ -100,6 +100,15 @@ namespace CSInstallWrapper.Tests
 			try
 			{
 				TestCD.Next(w);
+				Find<ListBox>(w.pdProfile, "listBoxProfiles").SelectedIndex = 0;             // Standard: fixed features
+				TestCD.Next(w);
+				Assert.Same(w.pdExtendedOptions, w.ps.actualPage);
+				TestCD.Next(w);
+				TestCD.Next(w);
+				Assert.Same(w.pdConfirm, w.ps.actualPage);
+				Assert.Equal("VC2015Redist CASESuite_5.3 HWC_5.3", Tasks(w));                  // CASE Suite needs VC2015Redist
+				for (int i = 0; i < 3; i++)
+					w.ps.PressButton(PropertySheet.Buttons.btBACK);
 				Find<ListBox>(w.pdProfile, "listBoxProfiles").SelectedIndex = 1;             // Custom: #checkboxes
 				TestCD.Next(w);
 				Assert.Same(w.pdFeatures, w.ps.actualPage);
@@ -108,15 +117,6 @@ namespace CSInstallWrapper.Tests
 				TestCD.Next(w);
 				Assert.Same(w.pdConfirm, w.ps.actualPage);
 				Assert.Equal("HWC_5.3", Tasks(w));                                              // needs no common program
-				w.ps.PressButton(PropertySheet.Buttons.btBACK);
-				w.ps.PressButton(PropertySheet.Buttons.btBACK);
-				Find<ListBox>(w.pdProfile, "listBoxProfiles").SelectedIndex = 0;             // Standard: fixed features
-				TestCD.Next(w);
-				Assert.Same(w.pdExtendedOptions, w.ps.actualPage);
-				TestCD.Next(w);
-				TestCD.Next(w);
-				Assert.Same(w.pdConfirm, w.ps.actualPage);
-				Assert.Equal("VC2015Redist CASESuite_5.3 HWC_5.3", Tasks(w));                  // CASE Suite needs VC2015Redist
 			}
 			finally
 			{

@@ -26,7 +26,7 @@ namespace CSInstallWrapper.Tests
 			return ((Label)typeof(PropertyDialogDone).GetField("labelSuccess", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(w.pdDone)).Text;
 		}
 
-		private static string Log()
+		internal static string Log()
 		{
 			return File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Talnodor\CSWrapper\InstallLog.txt"));
 		}
@@ -74,6 +74,8 @@ namespace CSInstallWrapper.Tests
 			TestCD.New();
 			Assert.Equal(98, Silent(TestCD.Folders("-Silent:yes")));                  // licence not agreed
 			Assert.Contains("Silent installation stopped on pageLicense", Log());
+			Assert.Equal(98, Silent(TestCD.Folders("-Silent:yes", "/eula=agree", "/profile=Custom")));   // no feature checked
+			Assert.Contains("Silent installation stopped on pageFeatures", Log());
 			string sNoFolder = Path.Combine(TestCD.Folder, "wrapper/CSConfig.xml/x");   // cannot be created
 			Registry.SetValue(@"HKEY_LOCAL_MACHINE\Software\Talnodor\CASE", "LibraryPath", sNoFolder);
 			Assert.Equal(51, Silent("-Silent:yes", "/eula=agree", "-DestinationRootFolder:" + Programs));

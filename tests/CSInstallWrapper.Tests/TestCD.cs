@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -103,6 +104,7 @@ namespace CSInstallWrapper.Tests
 			Parameters.LibraryDestinationRootFolder = "";
 			Parameters.RunConflict = "";
 			Parameters.Profile = "";
+			((System.Collections.IDictionary)typeof(PropertyDialogFeatures).GetField("dictChecked", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();   // a new process has no check box states
 			Environment.ExitCode = 0;
 
 			string[] argv = new string[args.Length + 2];

@@ -59,7 +59,7 @@ namespace _CSInstallWrapper
 		}
 
 		/// <summary>
-		/// The features of the chosen profile are selected; with check boxes the user changes them on the features page.
+		/// The features of the chosen profile are selected, common programs are left to the Confirm page; with check boxes the user changes them on the features page.
 		/// </summary>
 		public override bool OnPageLeave()
 		{
@@ -67,8 +67,8 @@ namespace _CSInstallWrapper
 			w.Log("Profile " + oProfile.sInternalName);
 			foreach (InstallableObject oInstallable in w.cfg.installablePrograms)
 			{
-				if (oInstallable.kindOfFeature != InstallableObject.KindOfFeature.commonProgram)
-					oInstallable.isSelected = oProfile.profileFeatureList.Contains("#allFeatures") || oProfile.profileFeatureList.Contains(oInstallable.sInternalName);
+				oInstallable.isSelected = oInstallable.kindOfFeature != InstallableObject.KindOfFeature.commonProgram
+					&& (oProfile.profileFeatureList.Contains("#allFeatures") || oProfile.profileFeatureList.Contains(oInstallable.sInternalName));
 			}
 			if (oProfile.sSelectionMode.StartsWith("#checkboxes"))
 				ps.actualPage.m_sWantedPage = w.pdFeatures;

@@ -110,12 +110,12 @@ namespace _CSInstallWrapper
 
 		/// <summary>
 		/// Silent mode: Next on every page until the wizard is closed. A page that keeps itself
-		/// would wait for the user: the installation ends as cancelled before installing.
+		/// or disables Next would wait for the user: the installation ends as cancelled before installing.
 		/// </summary>
 		public void GoThroughPages()
 		{
 			PropertyPageEmpty page = null;
-			while (actualPage != page && !w.HasToExit())
+			while (actualPage != page && buttonNext.Enabled && !w.HasToExit())
 			{
 				page = actualPage;
 				buttonNext_Click(this, EventArgs.Empty);

@@ -329,6 +329,8 @@ namespace _CSInstallWrapper
 					sActualCulture = sInstallationUICulture;
 					CultureInfo locCulture = new CultureInfo(sInstallationUICulture);
 					Thread.CurrentThread.CurrentUICulture = locCulture;
+					int nCLCID = (locCulture.IsNeutralCulture ? locCulture : locCulture.Parent).LCID;
+					sInstallLanguageCode = nCLCID == WrapperConstants.CLCID_GERMAN ? "/L1031" : nCLCID == WrapperConstants.CLCID_FRENCH ? "/L1036" : "/L1033";
 					SetAllTextsToSelectedLanguage(sInstallationUICulture);
 					installTasks = cfg.installablePrograms.FindAll(delegate(InstallableObject o) { return o.isSelected; });
 					ps.ShowPage(pdConfirm);
