@@ -337,6 +337,7 @@ namespace _CommonInfo
     						
 						    StreamReader sr = new StreamReader(verFile);
 						    string verLine = sr.ReadLine();
+						    sr.Close();
 						    string[] verParts = verLine.Split(new char[] {' '});
 						    sInstalledVersion = verParts[3];
     				
@@ -413,23 +414,25 @@ namespace _CommonInfo
 
 				    sInfo =	"Provider=\"Microsoft.Jet.OLEDB.4.0\";User ID=CASE;Jet OLEDB:System database=\"" + Pfad + "\";Data Source=\"" + Pfad1 + "\";";
     				
-				    OleDbConnection dbConn1 = new OleDbConnection(sInfo);
-				    dbConn1.Open();
-
-				    // SQL zusammenbauen
-				    string strSQL = "SELECT * FROM Info";
-    			
-				    OleDbCommand command		= new OleDbCommand(strSQL, dbConn1);
-				    OleDbDataReader dataReader	= command.ExecuteReader();
-
-				    while (dataReader.Read())
+				    using (OleDbConnection dbConn1 = new OleDbConnection(sInfo))
 				    {
-					    string InfoSQL		= dataReader.GetString(0).ToString();
-					    string InfoWertSQL	= dataReader.GetValue(1).ToString();
-					    if (InfoSQL == "Version") oC.sCSPgmVersion = InfoWertSQL;
+					    dbConn1.Open();
+
+					    // SQL zusammenbauen
+					    string strSQL = "SELECT * FROM Info";
+    			
+					    OleDbCommand command		= new OleDbCommand(strSQL, dbConn1);
+					    OleDbDataReader dataReader	= command.ExecuteReader();
+
+					    while (dataReader.Read())
+					    {
+						    string InfoSQL		= dataReader.GetString(0).ToString();
+						    string InfoWertSQL	= dataReader.GetValue(1).ToString();
+						    if (InfoSQL == "Version") oC.sCSPgmVersion = InfoWertSQL;
+					    }
+					    dataReader.Close();
+					    dbConn1.Close();
 				    }
-				    dataReader.Close();
-				    dbConn1.Close();
 			    }
 		    }
 		    catch (Exception oEx)
@@ -482,23 +485,25 @@ namespace _CommonInfo
 				    sInfo	= "Provider=\"Microsoft.Jet.OLEDB.4.0\";User ID=CASE;Jet OLEDB:System database=\"" + Pfad +
 						    "\";Data Source=\"" + Pfad1 + "\";";
     				
-				    OleDbConnection dbConn1 = new OleDbConnection(sInfo);
-				    dbConn1.Open();
-
-				    // SQL zusammenbauen
-				    string strSQL = "SELECT * FROM Info";
-    			
-				    OleDbCommand command		= new OleDbCommand(strSQL, dbConn1);
-				    OleDbDataReader dataReader	= command.ExecuteReader();
-
-				    while (dataReader.Read())
+				    using (OleDbConnection dbConn1 = new OleDbConnection(sInfo))
 				    {
-					    string InfoSQL		= dataReader.GetString(0).ToString();
-					    string InfoWertSQL	= dataReader.GetValue(1).ToString();
-					    if (InfoSQL == "Version") oC.sCSPgmVersion = InfoWertSQL;
+					    dbConn1.Open();
+
+					    // SQL zusammenbauen
+					    string strSQL = "SELECT * FROM Info";
+    			
+					    OleDbCommand command		= new OleDbCommand(strSQL, dbConn1);
+					    OleDbDataReader dataReader	= command.ExecuteReader();
+
+					    while (dataReader.Read())
+					    {
+						    string InfoSQL		= dataReader.GetString(0).ToString();
+						    string InfoWertSQL	= dataReader.GetValue(1).ToString();
+						    if (InfoSQL == "Version") oC.sCSPgmVersion = InfoWertSQL;
+					    }
+					    dataReader.Close();
+					    dbConn1.Close();
 				    }
-				    dataReader.Close();
-				    dbConn1.Close();
 			    }
 		    }
 		    catch (Exception oEx)
@@ -730,7 +735,7 @@ namespace _CommonInfo
                 }
                 if (RegistryFunctions.GetRegVal64(RegistryFunctions.Regkind.LocalMachine, sInstallPath, "InstallLocation", out sRegEntry64))
                 {
-                    if (sRegEntry64.Length > 0) oInstalled.sMSInstallLocation = sRegEntry64.Substring(0, sRegEntry64.Length - 1);
+                    if (sRegEntry64.Length > 0) oInstalled.sMSInstallLocation = sRegEntry64.TrimEnd('\\', '/');
                     else oInstalled.sMSInstallLocation = "";
                 }
 
@@ -768,7 +773,7 @@ namespace _CommonInfo
                 }
                 if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sInstallPath, "InstallLocation", out sRegEntry))
                 {
-                    if (sRegEntry.Length > 0) oInstalled.sMSInstallLocation = sRegEntry.Substring(0, sRegEntry.Length - 1);
+                    if (sRegEntry.Length > 0) oInstalled.sMSInstallLocation = sRegEntry.TrimEnd('\\', '/');
                     else oInstalled.sMSInstallLocation = "";
                 }
                 int nRegVal;
@@ -1222,7 +1227,7 @@ namespace _CommonInfo
                     majorVersion = vInfoEx.MajorVersion;
                     minorVersion = vInfoEx.MinorVersion;
                     sServicePack = vInfoEx.sCSDVersion;
-                    isServer = ((vInfoEx.wProductType & VER_NT_SERVER) != VER_NT_SERVER);
+                    isServer = (vInfoEx.wProductType != VER_NT_WORKSTATION);
 
                     this.platform = os.Platform;
                     this.is95 = (this.majorVersion == 4 && this.minorVersion == 0 && this.platform == PlatformID.Win32Windows);
@@ -1923,7 +1928,7 @@ namespace _CommonInfo
                         {
                             majorVersion	= Convert.ToInt32(arrVers[0]);
                             minorVersion	= Convert.ToInt32(arrVers[1]);
-                            subVersion		= Convert.ToInt32(arrVers[2]);
+                            subVersion		= arrVers.Length > 2 ? Convert.ToInt32(arrVers[2]) : 0;
                             isInstalled		= (majorVersion > 0);
                         }
                     }
@@ -2268,8 +2273,8 @@ namespace _CommonInfo
 			        var output = new List<string>();
 			        process.StartInfo.RedirectStandardError = true;
 			        process.StartInfo.RedirectStandardOutput = true;
-			        process.OutputDataReceived += (sender, eventArgs) => output.Add(eventArgs.Data);
-			        process.ErrorDataReceived += (sender, eventArgs) => output.Add(eventArgs.Data);
+			        process.OutputDataReceived += (sender, eventArgs) => { lock (output) output.Add(eventArgs.Data); };
+			        process.ErrorDataReceived += (sender, eventArgs) => { lock (output) output.Add(eventArgs.Data); };
 
 			        if (!process.Start())
 			        {
@@ -3322,17 +3327,16 @@ namespace _CommonInfo
                     int n = sCorelVersions.GetLength(0);
                     if (n >= 1)
                     {
+                        int j = 0;
                         for (int i = 0; i < n; i++)
                         {
-                            subKey2 = sCorelVersions[i];
-                            int j = 0;
                             try
                             {
-                                string[] v = subKey2.Split('.');
+                                string[] v = sCorelVersions[i].Split('.');
                                 if (v.Length > 0)
                                 {
                                     int k = System.Convert.ToInt32(v[0]);
-                                    if (k > j) j = k;
+                                    if (k > j) { j = k; subKey2 = sCorelVersions[i]; }    // the highest version and its key
                                 }
                             }
                             catch { }
@@ -3390,17 +3394,16 @@ namespace _CommonInfo
                     int n = sCorelVersions.GetLength(0);
                     if (n >= 1)
                     {
+                        int j = 0;
                         for (int i = 0; i < n; i++)
                         {
-                            subKey2 = sCorelVersions[i];
-                            int j = 0;
                             try
                             {
-                                string[] v = subKey2.Split('.');
+                                string[] v = sCorelVersions[i].Split('.');
                                 if (v.Length > 0)
                                 {
                                     int k = System.Convert.ToInt32(v[0]);
-                                    if (k > j) j = k;
+                                    if (k > j) { j = k; subKey2 = sCorelVersions[i]; }    // the highest version and its key
                                 }
                             }
                             catch { }
@@ -3439,6 +3442,7 @@ namespace _CommonInfo
                                 System.IO.StreamReader file = System.IO.File.OpenText(System.IO.Path.Combine(this.sMacroDir, "version.txt"));
                                 string line = "";
                                 line = file.ReadLine();
+                                file.Close();
                                 if (!String.IsNullOrEmpty(line))
                                 {
                                     sCorelMacroVersion = line;

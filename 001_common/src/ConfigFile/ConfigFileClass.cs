@@ -591,6 +591,11 @@ namespace _ConfigFile
                             ReadLanguageSpecificInfo(child, sTypeLaunchCondition, launch.sInternalName);
                             break;
                         case "Type":
+                            if (launch == null)
+                            {
+                                Helper.Show("Error in Launch Condition: " + child.InnerText);
+                                return false;
+                            }
                             launch.sType = child.InnerText;
                             break;
                         case "#comment":
