@@ -173,8 +173,13 @@ namespace CSInstallWrapper.Tests
 				w.m_sInstallFolderPrograms = "/p";
 				w.m_sInstallFolderLibraries = "/l";
 				InstallableObject hwc = Task(w, "HWC_5.3");
+				InstallableObject suite = Task(w, "CASESuite_5.3");
+				w.cfg.installablePrograms.Add(new InstallableObject { sInternalName = "CASESuite_5.2", sPackageVersion = "5.2", sGuid = suite.sGuid });
+				w.actuallyKeptVersions.Add("5.2");                                  // an older package of the suite is kept
+				_CommonInfo.CommonInfo.actuallyAvailableVersions.Add("5.2");
 				Assert.True(w.UpdateRegistryAfterInstall(hwc));
-				Assert.True(w.UpdateRegistryAfterInstall(Task(w, "CASESuite_5.3")));
+				Assert.True(w.UpdateRegistryAfterInstall(suite));
+				Assert.Equal("5.2;5.3", Registry.GetValue(CASE + @"CASE-Suite\5.3", "Package", null));
 				Assert.Equal("/p", Registry.GetValue(CASE + @"_CASE-Package\5.3", "InstallPath", null));
 				Assert.Equal("/l", Registry.GetValue(CASE + @"_CASE-Package\5.3", "LibraryPath", null));
 				Assert.Equal("/p/CASE-Tools/CASE-HWC", Registry.GetValue(CASE + @"Tools\CASE-HWC\5.3", "WorkingDirectory", null));
@@ -189,6 +194,25 @@ namespace CSInstallWrapper.Tests
 				hwc.doRegistryOnly = true;
 				Assert.True(w.UpdateRegistryAfterInstall(hwc));
 				Assert.Equal("5.4;5.3", Registry.GetValue(CASE + @"Tools\CASE-HWC\5.4", "Package", null));
+			}
+			finally
+			{
+				TestCD.Close(w);
+			}
+		}
+
+		[Fact]
+		public void BuilderPackageIsATrustedLocationAndMacroSecurityStaysOn()
+		{
+			const string Security = @"HKEY_LOCAL_MACHINE\Software\Microsoft\Office\14.0\Access\Security";
+			TestCD.New("<RegistryName>CASE-HWC</RegistryName>", "<RegistryName>CASE-Builder</RegistryName>");
+			Wrapper w = ToConfirm("HWC_5.3");
+			try
+			{
+				TestCD.Next(w);
+				Assert.Same(w.pdDone, w.ps.actualPage);
+				Assert.Equal(Path.Combine(TestCD.Root, "programs/CASE-Tools/CASE-HWC"), Registry.GetValue(Security + @"\Trusted Locations\CASEBuilderLocation%root%CASE-HWC", "Path", null));
+				Assert.Equal(2, Registry.GetValue(Security, "VBAWarnings", null));          // with notification, not all macros
 			}
 			finally
 			{

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -82,6 +83,29 @@ namespace CSInstallWrapper.Tests
 			Registry.SetValue(@"HKEY_LOCAL_MACHINE\Software\Talnodor\CASE", "InstallPath", sNoFolder);
 			Assert.Equal(50, Silent("-Silent:yes", "/eula=agree"));
 			Assert.False(Directory.Exists(Path.Combine(Programs, "CASE-Suite")));
+		}
+
+		[Fact]
+		public void RunConflictThatNamesNoChoiceEndsTheRunWhileAWatchedProgramRuns()
+		{
+			TestCD.New();
+			string sProgram = Path.Combine(TestCD.Root, "msaccess");                 // the Path page watches MS Access in every config
+			File.Copy("/bin/sleep", sProgram, true);
+			Process p = Process.Start(sProgram, "60");
+			System.Threading.Timer watchdog = new System.Threading.Timer(delegate { try { p.Kill(); } catch (Exception) { } }, null, 20000, System.Threading.Timeout.Infinite);   // a page that loops goes on once it ends
+			try
+			{
+				Assert.Equal(2, Silent(TestCD.Folders("-Silent:yes", "/eula=agree", "/profile=Standard", "/runconflict=later")));
+				Assert.Contains("CASE-Suite processes are running. Abort the installation.", Log());
+				Assert.False(Directory.Exists(Path.Combine(Programs, "CASE-Suite")));
+			}
+			finally
+			{
+				watchdog.Dispose();
+				if (!p.HasExited)
+					p.Kill();
+				p.Dispose();
+			}
 		}
 
 		[Fact]

@@ -50,7 +50,7 @@ namespace _CSInstallWrapper
 
 		public override void SetUICulture()
 		{
-			this.panelDialogs.Controls.Clear();
+			ClearControls(this.panelDialogs);
 			layoutDone = false;
 			InitializeComponent();
 		}
@@ -66,7 +66,7 @@ namespace _CSInstallWrapper
 					break;
 				}
 			}
-			if (found && !w.packageVersionsFromRegistry.Contains(w.cfg.sPackageVersion))
+			if (found && !w.packageVersionsFromRegistry.Contains(sVer))
 			{
 				// wir sind gerade dabei diese Version zu installieren
 				found = false;
@@ -106,7 +106,7 @@ namespace _CSInstallWrapper
 				this.Visible = true;
                 versionList.Clear();
 				
-                panelVersions.Controls.Clear();
+                ClearControls(panelVersions);
 
                 // Einträge anzeigen, typ CASE-Suite 3.3.5, mit 3 RadioButtons dahinter.
 
@@ -167,7 +167,8 @@ namespace _CSInstallWrapper
                         label.Visible = true;
                         label.AutoSize = true;
                         label.Text = "CASE-Suite " + sVersionName;
-                        size = label.CreateGraphics().MeasureString(label.Text, label.Font);
+                        using (Graphics graphics = label.CreateGraphics())
+                            size = graphics.MeasureString(label.Text, label.Font);
                         iLeft = Math.Max(iLeft, Convert.ToInt32(size.Width));
                     }
                 }

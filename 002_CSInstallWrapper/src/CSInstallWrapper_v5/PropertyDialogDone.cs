@@ -84,7 +84,7 @@ namespace _CSInstallWrapper
 		#region Language change support
 
 		public override void SetUICulture() {
-			panelDialogs.Controls.Clear();
+			ClearControls(panelDialogs);
 			InitializeComponent();
 
 			// set background image
@@ -95,6 +95,8 @@ namespace _CSInstallWrapper
 			sPath = Path.Combine(sPath,w.cfg.sBanner);
 
 			panelDialogs.BackgroundImageLayout = ImageLayout.Stretch;
+			if (panelDialogs.BackgroundImage != null)
+				panelDialogs.BackgroundImage.Dispose();
 			panelDialogs.BackgroundImage = System.Drawing.Image.FromFile(sPath);
 		}
 		#endregion
@@ -170,6 +172,7 @@ namespace _CSInstallWrapper
                 }
 
                 p.WaitForExit();
+                p.Dispose();
 
                 w.Log(string.Format("Processed firewall rule: {0}", sCommand));
 
@@ -183,7 +186,7 @@ namespace _CSInstallWrapper
 
                 string sPath = "";
 
-                Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Talnodor\CASE-Tools\BACnetSC-ICT\" + w.cfg.sPackageVersion);
+                using (Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Talnodor\CASE-Tools\BACnetSC-ICT\" + w.cfg.sPackageVersion))
 
                 if (rk != null) {
                     object objValue = rk.GetValue("InstallPath");
@@ -247,6 +250,7 @@ namespace _CSInstallWrapper
                 }
 
                 p.WaitForExit();
+                p.Dispose();
 
                 w.Log(string.Format("Processed firewall rule: {0}", sCommand));
 
@@ -277,6 +281,7 @@ namespace _CSInstallWrapper
                 }
 
                 p.WaitForExit();
+                p.Dispose();
 
                 w.Log(string.Format("Processed firewall rule: {0}", sCommand));
 
@@ -318,6 +323,7 @@ namespace _CSInstallWrapper
 				}
 				
                 w.Log("Process started.");
+                pro.Dispose();
                 return true;
 
 			}  catch (Exception e) {
@@ -370,6 +376,7 @@ namespace _CSInstallWrapper
 				}
 				w.Log("Process started, wait for exit.");
 				pro.WaitForExit();
+				pro.Dispose();
 				w.Log("Process finished.");
 				return true;
 			}  catch (Exception e) {
@@ -489,9 +496,9 @@ namespace _CSInstallWrapper
 
                                         if (io.sRegistryName == "CASE-Builder") {
                                             try {
-                                                w.Log("Setting full control rights to VBE6 folder.");
-                                                AddFullControlRightsToVBE6Folder();
-                                                w.Log("Setting full control rights to VBE6 folder finished.");
+                                                w.Log("Setting read rights to VBE6 folder.");
+                                                AddReadRightsToVBE6Folder();
+                                                w.Log("Setting read rights to VBE6 folder finished.");
                                             } catch (Exception e) {
                                                 w.Log("Cannot set access rights to VB6 dll file. " + e.Message);
                                             }
@@ -512,11 +519,11 @@ namespace _CSInstallWrapper
                                                 string keyname = skey + @"\" + sSubKey;
 
 
-                                                Microsoft.Win32.RegistryKey rkParent = _HelperDll.RegistryFunctions.GetRegKey(_HelperDll.RegistryFunctions.Regkind.LocalMachine, skey, true);
+                                                using (Microsoft.Win32.RegistryKey rkParent = _HelperDll.RegistryFunctions.GetRegKey(_HelperDll.RegistryFunctions.Regkind.LocalMachine, skey, true))
                                                 if (rkParent != null) {
-                                                    Microsoft.Win32.RegistryKey rk = _HelperDll.RegistryFunctions.GetRegKey(_HelperDll.RegistryFunctions.Regkind.LocalMachine, keyname, true);
+                                                    using (Microsoft.Win32.RegistryKey rk = _HelperDll.RegistryFunctions.GetRegKey(_HelperDll.RegistryFunctions.Regkind.LocalMachine, keyname, true))
                                                     if (rk == null) {
-                                                        rkParent.CreateSubKey(sSubKey);
+                                                        rkParent.CreateSubKey(sSubKey).Close();
                                                     }
                                                 }
                                                 _HelperDll.RegistryFunctions.SetRegVal(_HelperDll.RegistryFunctions.Regkind.LocalMachine, keyname, "Path", sFolder);
@@ -532,11 +539,11 @@ namespace _CSInstallWrapper
                                                 string keyname = skey + @"\" + sSubKey;
 
 
-                                                Microsoft.Win32.RegistryKey rkParent = _HelperDll.RegistryFunctions.GetRegKey(_HelperDll.RegistryFunctions.Regkind.LocalMachine, skey, true);
+                                                using (Microsoft.Win32.RegistryKey rkParent = _HelperDll.RegistryFunctions.GetRegKey(_HelperDll.RegistryFunctions.Regkind.LocalMachine, skey, true))
                                                 if (rkParent != null) {
-                                                    Microsoft.Win32.RegistryKey rk = _HelperDll.RegistryFunctions.GetRegKey(_HelperDll.RegistryFunctions.Regkind.LocalMachine, keyname, true);
+                                                    using (Microsoft.Win32.RegistryKey rk = _HelperDll.RegistryFunctions.GetRegKey(_HelperDll.RegistryFunctions.Regkind.LocalMachine, keyname, true))
                                                     if (rk == null) {
-                                                        rkParent.CreateSubKey(sSubKey);
+                                                        rkParent.CreateSubKey(sSubKey).Close();
                                                     }
                                                 }
                                                 _HelperDll.RegistryFunctions.SetRegVal(_HelperDll.RegistryFunctions.Regkind.LocalMachine, keyname, "Path", sFolder);
@@ -706,7 +713,8 @@ namespace _CSInstallWrapper
                                         break;
                                     }
                             }
-                        }  catch {
+                        }  catch (Exception e) {
+                            w.Log("Cannot finish the setup of " + io.sInternalName + ". " + e.Message);
 						}
 					}
 				}
@@ -1061,26 +1069,26 @@ namespace _CSInstallWrapper
         }
         private void AdjustMSOfficeAccessSecurity() {
             try {
-                _HelperDll.RegistryFunctions.SetRegVal(_HelperDll.RegistryFunctions.Regkind.LocalMachine, @"Software\Microsoft\Office\14.0\Access\Security", "VBAWarnings", 1);
+                _HelperDll.RegistryFunctions.SetRegVal(_HelperDll.RegistryFunctions.Regkind.LocalMachine, @"Software\Microsoft\Office\14.0\Access\Security", "VBAWarnings", 2);   // macros with notification, the builder's folder is trusted
             }  catch (Exception e) {
 
                 w.Log("AdjustMSOfficeAccessSecurity Office 14.0 error " + e.Message);
             }
 
             try {
-                _HelperDll.RegistryFunctions.SetRegVal(_HelperDll.RegistryFunctions.Regkind.LocalMachine, @"Software\Microsoft\Office\16.0\Access\Security", "VBAWarnings", 1);
+                _HelperDll.RegistryFunctions.SetRegVal(_HelperDll.RegistryFunctions.Regkind.LocalMachine, @"Software\Microsoft\Office\16.0\Access\Security", "VBAWarnings", 2);
             } catch (Exception e) {
                 w.Log("AdjustMSOfficeAccessSecurity Office 16.0 error " + e.Message);
             }
         }
 
-		private static void AddFullControlRightsToVBE6Folder() {
+		private static void AddReadRightsToVBE6Folder() {
 			SecurityIdentifier si = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
 
 			DirectoryInfo di = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles), @"Microsoft Shared\VBA\VBA6"));
 			DirectorySecurity path3Security = di.GetAccessControl();
             path3Security.AddAccessRule(new FileSystemAccessRule(si,
-                FileSystemRights.FullControl,
+                FileSystemRights.ReadAndExecute,
                 AccessControlType.Allow));
 
 			di.SetAccessControl(path3Security);
@@ -1088,7 +1096,7 @@ namespace _CSInstallWrapper
 			FileInfo fi = new FileInfo(GetVBE6DLLPath());
 			FileSecurity pathSecurity = fi.GetAccessControl();
 			pathSecurity.AddAccessRule(new FileSystemAccessRule(si, 
-				FileSystemRights.FullControl,
+				FileSystemRights.ReadAndExecute,
                 AccessControlType.Allow));
 			fi.SetAccessControl(pathSecurity);
 		}
@@ -1163,8 +1171,7 @@ namespace _CSInstallWrapper
 		private static void AddFullRightsToRegistryKey() {
 			Microsoft.Win32.RegistryKey MyRegistryKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(@"TypeLib\{4AFFC9A0-5F99-101B-AF4E-00AA003F0F07}\9.0", true);
 			
-			RegistrySecurity registrySecurity = new RegistrySecurity();
-			MyRegistryKey.GetAccessControl(AccessControlSections.All);
+			RegistrySecurity registrySecurity = MyRegistryKey.GetAccessControl(AccessControlSections.All);
 			
 			SecurityIdentifier si = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
 
@@ -1177,8 +1184,7 @@ namespace _CSInstallWrapper
         private static void AddFullRightsToCASERegistryKey() {
             Microsoft.Win32.RegistryKey MyRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Talnodor\CASE", true);
 
-            RegistrySecurity registrySecurity = new RegistrySecurity();
-            MyRegistryKey.GetAccessControl(AccessControlSections.All);
+            RegistrySecurity registrySecurity = MyRegistryKey.GetAccessControl(AccessControlSections.All);
 
             SecurityIdentifier si = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
 

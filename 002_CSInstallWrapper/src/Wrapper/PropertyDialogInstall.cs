@@ -75,7 +75,7 @@ namespace _CSInstallWrapper
 
     public override void SetUICulture()
     {
-      this.panelDialogs.Controls.Clear();
+      ClearControls(this.panelDialogs);
       InitializeComponent();
     }
 
@@ -500,7 +500,7 @@ namespace _CSInstallWrapper
           dlgCd.buttonCancel.Text = ps.buttonCancel.Text;
 
           sInfo = WrapperTexts.IDS_CD_2;
-          sInfo = sInfo.Replace("{0}", oInstallable.sCD).Replace("{0}", "2");
+          sInfo = sInfo.Replace("{0}", oInstallable.sCD).Replace("{1}", "2");
           dlgCd.labelText.Text = sInfo;
 
           dlgCd.textBoxPath.Text = w.sCaseSuiteFolder;
@@ -818,6 +818,7 @@ namespace _CSInstallWrapper
               lastExitCode = proc.ExitCode;
             else
               lastExitCode = 1602;
+            proc.Dispose();
 
             w.Log("Installed with exit code " + lastExitCode.ToString());
 

@@ -29,7 +29,7 @@ namespace _CSInstallWrapper
 
 		public override void SetUICulture()
 		{
-			this.panelDialogs.Controls.Clear();
+			ClearControls(this.panelDialogs);
 			InitializeComponent();
 		}
 

@@ -35,7 +35,7 @@ namespace _CSInstallWrapper
 
 		public override void SetUICulture()
 		{
-			this.panelDialogs.Controls.Clear();
+			ClearControls(this.panelDialogs);
 			InitializeComponent();
 		}
 
@@ -120,14 +120,16 @@ namespace _CSInstallWrapper
 				ProcessStartInfo psi = new ProcessStartInfo(sUninstall.Substring(0, nEnd).Trim('"'), sUninstall.Substring(nEnd).Trim());
 				psi.UseShellExecute = false;
 				w.Log("Uninstalling " + oInstallable.sInternalName + ": " + sUninstall);
-				Process proc = Process.Start(psi);
-				while (!proc.HasExited)
+				using (Process proc = Process.Start(psi))
 				{
-					Thread.Sleep(500);
-					Application.DoEvents();
+					while (!proc.HasExited)
+					{
+						Thread.Sleep(500);
+						Application.DoEvents();
+					}
+					w.Log("Uninstalled with exit code " + proc.ExitCode);
+					return proc.ExitCode == 0 ? "" : w.GetInstallErrorText(proc.ExitCode);
 				}
-				w.Log("Uninstalled with exit code " + proc.ExitCode);
-				return proc.ExitCode == 0 ? "" : w.GetInstallErrorText(proc.ExitCode);
 			}
 			catch (Exception ex)
 			{

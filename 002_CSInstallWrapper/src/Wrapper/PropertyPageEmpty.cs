@@ -27,6 +27,18 @@ namespace _CSInstallWrapper
 		{
 		}
 
+		/// <summary>
+		/// Removes the controls of a panel and disposes them (Controls.Clear alone keeps their window handles).
+		/// </summary>
+		protected static void ClearControls(Control parent)
+		{
+			Control[] controls = new Control[parent.Controls.Count];
+			parent.Controls.CopyTo(controls, 0);
+			parent.Controls.Clear();
+			foreach (Control control in controls)
+				control.Dispose();
+		}
+
 		public virtual bool OnPageActivate()
 		{
 			return true;

@@ -90,7 +90,7 @@ namespace _CSInstallWrapper
 
 		public override void SetUICulture()
 		{
-			panelDialogs.Controls.Clear();
+			ClearControls(panelDialogs);
 			InitializeComponent();
 		}
 

@@ -113,7 +113,7 @@ namespace _CSInstallWrapper
 
 		public override void SetUICulture()
 		{
-			panelDialogs.Controls.Clear();
+			ClearControls(panelDialogs);
 			InitializeComponent();
 		}
 
@@ -259,8 +259,11 @@ namespace _CSInstallWrapper
                     {
                         if (r.processName == p.ProcessName.ToLower())
                         {
-                            r.process = p;
-                            activeProcesses.Add(r);
+                            RunningProcess runningPgm = new RunningProcess();    // one entry for each running instance
+                            runningPgm.process = p;
+                            runningPgm.processName = r.processName;
+                            runningPgm.displayName = r.displayName;
+                            activeProcesses.Add(runningPgm);
                             break;
                         }
                     }
@@ -269,40 +272,42 @@ namespace _CSInstallWrapper
 				{
 					if(Parameters.RunConflict.Length <= 0 || Parameters.RunConflict == "ask")
 					{
-						DlgRunningCSPgms dlg = new DlgRunningCSPgms();
-						dlg.sCaption = "CASE Suite "+w.cfg.sPackageVersion;
-						if(activeProcesses.Count == 1)
+						using(DlgRunningCSPgms dlg = new DlgRunningCSPgms())
 						{
-							dlg.sText1 = WrapperTexts.IDS_RUNNING_PROGRAM;
-							dlg.sText2 = WrapperTexts.IDS_CLOSE_PROGRAM;
-						}
-						else
-						{
-							dlg.sText1 = WrapperTexts.IDS_RUNNING_PROGRAMS;
-							dlg.sText2 = WrapperTexts.IDS_CLOSE_PROGRAMS;
-						}
-						dlg.ClearText();
-
-						for(int a=0;a<activeProcesses.Count;a++)
-							dlg.AddText(activeProcesses[a].displayName);
-
-						if(dlg.ShowDialog() != DialogResult.Retry)
-							return false;
-						if(dlg.checkBoxKill.Checked)
-						{
-							for(int a=0;a<dlg.checkedListBox1.Items.Count ;a++)
+							dlg.sCaption = "CASE Suite "+w.cfg.sPackageVersion;
+							if(activeProcesses.Count == 1)
 							{
-								if(dlg.checkedListBox1.GetItemChecked(a))
-								{
-									try
-									{
-										activeProcesses[a].process.Kill();
-									}
-									catch(Exception)
-									{}
-								}
+								dlg.sText1 = WrapperTexts.IDS_RUNNING_PROGRAM;
+								dlg.sText2 = WrapperTexts.IDS_CLOSE_PROGRAM;
 							}
-							System.Threading.Thread.Sleep(1000);
+							else
+							{
+								dlg.sText1 = WrapperTexts.IDS_RUNNING_PROGRAMS;
+								dlg.sText2 = WrapperTexts.IDS_CLOSE_PROGRAMS;
+							}
+							dlg.ClearText();
+
+							for(int a=0;a<activeProcesses.Count;a++)
+								dlg.AddText(activeProcesses[a].displayName);
+
+							if(dlg.ShowDialog() != DialogResult.Retry)
+								return false;
+							if(dlg.checkBoxKill.Checked)
+							{
+								for(int a=0;a<dlg.checkedListBox1.Items.Count ;a++)
+								{
+									if(dlg.checkedListBox1.GetItemChecked(a))
+									{
+										try
+										{
+											activeProcesses[a].process.Kill();
+										}
+										catch(Exception)
+										{}
+									}
+								}
+								System.Threading.Thread.Sleep(1000);
+							}
 						}
 					}
 					else if(Parameters.RunConflict == "kill")
@@ -327,7 +332,7 @@ namespace _CSInstallWrapper
 						}
 						System.Threading.Thread.Sleep(1000);
 					}
-					else if(Parameters.RunConflict == "abort")
+					else	// abort, or a value that names none of the three
 						break;
 				}
 				else

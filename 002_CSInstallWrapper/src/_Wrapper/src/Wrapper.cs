@@ -369,13 +369,13 @@ namespace _CSInstallWrapper
                 pInfo.Arguments = "";
                 pInfo.UseShellExecute = true;
                 Application.DoEvents();
-                Process p = Process.Start(pInfo);
+                using (Process p = Process.Start(pInfo))
                 if (p != null) {
                     while (!p.HasExited) {
                         Thread.Sleep(500);
                         Application.DoEvents();
                     }
-                    if (p.ExitCode != 0) {
+                    if (p.ExitCode != 0 && p.ExitCode != 3010) {    // 3010: installed, needs a reboot
                         return false;
                     }
                 }
@@ -398,13 +398,13 @@ namespace _CSInstallWrapper
                 pInfo.Arguments = "";
                 pInfo.UseShellExecute = true;
                 Application.DoEvents();
-                Process p = Process.Start(pInfo);
+                using (Process p = Process.Start(pInfo))
                 if (p != null) {
                     while (!p.HasExited) {
                         Thread.Sleep(500);
                         Application.DoEvents();
                     }
-                    if (p.ExitCode != 0) {
+                    if (p.ExitCode != 0 && p.ExitCode != 3010) {    // 3010: installed, needs a reboot
                         return false;
                     }
                 }
@@ -427,13 +427,13 @@ namespace _CSInstallWrapper
                 pInfo.Arguments = "";
                 pInfo.UseShellExecute = true;
                 Application.DoEvents();
-                Process p = Process.Start(pInfo);
+                using (Process p = Process.Start(pInfo))
                 if (p != null) {
                     while (!p.HasExited) {
                         Thread.Sleep(500);
                         Application.DoEvents();
                     }
-                    if (p.ExitCode != 0) {
+                    if (p.ExitCode != 0 && p.ExitCode != 3010) {    // 3010: installed, needs a reboot
                         return false;
                     }
                 }
@@ -548,7 +548,10 @@ namespace _CSInstallWrapper
                 {
                     if (Directory.Exists(item))
                     {
-                        CopyDirectory(oInstallable, item, sDestination + Path.GetFileName(item), deleteIfExists);
+                        if (!CopyDirectory(oInstallable, item, sDestination + Path.GetFileName(item), deleteIfExists))
+                        {
+                            return false;
+                        }
                     }
                     else
                     {
@@ -764,9 +767,7 @@ namespace _CSInstallWrapper
             // cleanup process for the start menu (and other components) which cleaned up the whole start menu
             // with the wrong project and suite names :-(
             // we need to clean up this by removing the start menu folder
-            string sStartMenu = System.Environment.GetFolderPath(Environment.SpecialFolder.StartMenu);
-            string sAdmin = System.Environment.UserName;
-            sStartMenu = sStartMenu.Replace(sAdmin, "All Users");
+            string sStartMenu = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonStartMenu);
             sStartMenu = Path.Combine(sStartMenu, @"Programs\CASE Tools");
             try
             {

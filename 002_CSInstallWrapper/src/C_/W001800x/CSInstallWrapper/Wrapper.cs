@@ -432,13 +432,15 @@ namespace _CSInstallWrapper
         {
             Assembly a = System.Reflection.Assembly.GetExecutingAssembly();
             String sResourceName = "_CSInstallWrapper." + name;
-            Stream s = a.GetManifestResourceStream(sResourceName);
-            byte[] buffer = new byte[s.Length];
+            using (Stream s = a.GetManifestResourceStream(sResourceName))
+            {
+                byte[] buffer = new byte[s.Length];
 
-            var c = s.Read(buffer, 0, buffer.Length);
-            if (c != s.Length)
-                throw (new Exception(String.Format("Resource length mismatch for {0}: expected {1} found {2}.", name, s.Length, c)));
-            return buffer;
+                var c = s.Read(buffer, 0, buffer.Length);
+                if (c != s.Length)
+                    throw (new Exception(String.Format("Resource length mismatch for {0}: expected {1} found {2}.", name, s.Length, c)));
+                return buffer;
+            }
         }
 
         public void AdjustConfigAfterInstall(InstallableObject oI)

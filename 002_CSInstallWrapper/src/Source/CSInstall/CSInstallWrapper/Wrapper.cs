@@ -595,6 +595,7 @@ namespace _CSInstallWrapper
 						string sInstallPath = System.IO.Path.Combine(this.m_sInstallFolderPrograms, oI.sInstallPath.Replace("%root%", ""));
 						RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, sKey, "InstallPath", sInstallPath);
 						RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, sKey, "ProductCode", oI.sGuid);
+						string sProgramKey = sKey;	// the Package list below belongs to this key, sKey goes on to others
 						string sSuiteName = "CASESuite_" + this.cfg.sPackageVersion;
 						if (oI.sInternalName == sSuiteName)
 						{
@@ -833,7 +834,8 @@ namespace _CSInstallWrapper
 									this.DeleteKeyFromRegistry("3.5", sKey, "CASE-Components", "3.5", false);
 									RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sSubKey, "5.0"), "Package", "5.0;4.1;4.0;3.11;3.10;3.9;3.8;3.7;3.6;3.5;3.4;3.3;3.2;3.1");
 									RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sSubKey, "5.0"), "Package", "5.0;4.1;4.0;3.11;3.10;3.9;3.8;3.7;3.6;3.5;3.4;3.3;3.2;3.1");
-									RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sSubKey, "5.1"), "Package", "5.1;5.0;4.1;4.0;3.11;3.10;3.9;3.8;3.7;3.6;3.5;3.4;3.3;3.2;3.1");
+									if (RegistryFunctions.ExistKey(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sSubKey, "5.1")))	// only where 5.1 is installed
+										RegistryFunctions.SetRegVal(RegistryFunctions.Regkind.LocalMachine, System.IO.Path.Combine(sSubKey, "5.1"), "Package", "5.1;5.0;4.1;4.0;3.11;3.10;3.9;3.8;3.7;3.6;3.5;3.4;3.3;3.2;3.1");
 								}
 								else if (oI.sInternalName == "CASE-Components_5.1")
 								{
@@ -879,6 +881,7 @@ namespace _CSInstallWrapper
 								}
 							}
 						}
+						sKey = sProgramKey;
 					}
 					List<_ConfigFile.InstallableObject> lstKept = this.cfg.installablePrograms.FindAll((_ConfigFile.InstallableObject o) => o.sGuid == oI.sGuid && o != oI && this.actuallyKeptVersions.Contains(o.sPackageVersion));
 					if (lstKept.Count > 0)

@@ -340,6 +340,7 @@ namespace _CSInstallWrapper
                     startInfo.UseShellExecute = true;
                     prc.StartInfo = startInfo;
                     prc.Start();
+                    prc.Dispose();
                 }
                 catch (System.Exception)
                 {
@@ -362,6 +363,7 @@ namespace _CSInstallWrapper
                     startInfo.UseShellExecute = true;
                     prc.StartInfo = startInfo;
                     prc.Start();
+                    prc.Dispose();
                 }
                     catch (System.Exception)
                 {
@@ -387,6 +389,7 @@ namespace _CSInstallWrapper
                     startInfo.UseShellExecute = true;
                     prc.StartInfo = startInfo;
                     prc.Start();
+                    prc.Dispose();
                 }
                 catch (System.Exception)
                 {

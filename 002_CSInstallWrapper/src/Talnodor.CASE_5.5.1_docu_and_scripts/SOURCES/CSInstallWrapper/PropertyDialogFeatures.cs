@@ -31,7 +31,7 @@ namespace _CSInstallWrapper
 
         public override void SetUICulture()
         {
-            this.panelDialogs.Controls.Clear();
+            ClearControls(this.panelDialogs);
             InitializeComponent();
         }
 
@@ -44,7 +44,7 @@ namespace _CSInstallWrapper
             try
             {
                 features.Clear();
-                panelFeatures.Controls.Clear();
+                ClearControls(panelFeatures);
                 int n = 0;
                 foreach (_ConfigFile.InstallableObject oInstallableProgram in w.cfg.installablePrograms)
                 {

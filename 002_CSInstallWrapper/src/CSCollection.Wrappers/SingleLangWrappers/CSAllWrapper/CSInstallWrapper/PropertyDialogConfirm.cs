@@ -24,7 +24,7 @@ namespace _CSInstallWrapper
 
         public override void SetUICulture()
         {
-            base.panelDialogs.Controls.Clear();
+            ClearControls(base.panelDialogs);
             InitializeComponent();
         }
 
