@@ -1358,7 +1358,7 @@ namespace _ConfigFile
                 try
                 {
                     if (installable.sGuid != null)
-                        guidDict[installable.sGuid] = installable;
+                        guidDict.Add(installable.sGuid, installable);
                 }
                 catch (Exception)
                 {
