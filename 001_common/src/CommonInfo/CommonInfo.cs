@@ -254,8 +254,6 @@ namespace _CommonInfo
 					    if (haspDriverInfoClass.isInstalled)
 					    {
 						    oI.isAlreadyInstalled = true;
-						    int hdMajor = haspDriverInfoClass.majorVersion;
-						    int hdMinor = haspDriverInfoClass.minorVersion;
 						    oI.oInstalled.sCSPgmVersion = haspDriverInfoClass.sVersion;
 					    }
 					    break;
@@ -375,7 +373,6 @@ namespace _CommonInfo
             InstalledObject oC = null;
             bool blFound			= false;
             string sInfo;
-            OleDbConnection dbConn	= new OleDbConnection();
 
 		    // Nach CASE-Offer suchen
 		    try
@@ -426,7 +423,7 @@ namespace _CommonInfo
 
 					    while (dataReader.Read())
 					    {
-						    string InfoSQL		= dataReader.GetString(0).ToString();
+						    string InfoSQL		= dataReader.GetString(0);
 						    string InfoWertSQL	= dataReader.GetValue(1).ToString();
 						    if (InfoSQL == "Version") oC.sCSPgmVersion = InfoWertSQL;
 					    }
@@ -445,7 +442,6 @@ namespace _CommonInfo
             InstalledObject oC = null;
             bool blFound			= false;
             string sInfo;
-            OleDbConnection dbConn	= new OleDbConnection();
 
 		    // Nach CASE-Builder suchen
 		    try
@@ -497,7 +493,7 @@ namespace _CommonInfo
 
 					    while (dataReader.Read())
 					    {
-						    string InfoSQL		= dataReader.GetString(0).ToString();
+						    string InfoSQL		= dataReader.GetString(0);
 						    string InfoWertSQL	= dataReader.GetValue(1).ToString();
 						    if (InfoSQL == "Version") oC.sCSPgmVersion = InfoWertSQL;
 					    }
@@ -706,34 +702,34 @@ namespace _CommonInfo
             }
         }
 
-        private static bool GetInstalledObjectProperties64(InstalledObject oInstalled, string sExecutableName)
+        private static bool GetInstalledObjectProperties64(InstalledObject oInstalled, string sDisplayName)
         {
-            string sInstallPath, sRegEntry64;
+            string sRegPath, sRegEntry64;
 
-            sInstallPath = "Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\" + oInstalled.sMSGuid;
-            if (sInstallPath != "")
+            sRegPath = "Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\" + oInstalled.sMSGuid;
+            if (sRegPath != "")
             {
-                if (RegistryFunctions.GetRegVal64(RegistryFunctions.Regkind.LocalMachine, sInstallPath, "QuietUninstallString", out sRegEntry64))
+                if (RegistryFunctions.GetRegVal64(RegistryFunctions.Regkind.LocalMachine, sRegPath, "QuietUninstallString", out sRegEntry64))
                 {
                     oInstalled.sMSUninstallString = sRegEntry64.ToLower().Contains("msiexec.exe") ? sRegEntry64.ToLower() : sRegEntry64;
                 }
-                else if (RegistryFunctions.GetRegVal64(RegistryFunctions.Regkind.LocalMachine, sInstallPath, "UninstallString", out sRegEntry64))
+                else if (RegistryFunctions.GetRegVal64(RegistryFunctions.Regkind.LocalMachine, sRegPath, "UninstallString", out sRegEntry64))
                 {
                     oInstalled.sMSUninstallString = sRegEntry64.ToLower().Contains("msiexec.exe") ? sRegEntry64.ToLower() : sRegEntry64;
                 }
-                if (RegistryFunctions.GetRegVal64(RegistryFunctions.Regkind.LocalMachine, sInstallPath, "DisplayName", out sRegEntry64))
+                if (RegistryFunctions.GetRegVal64(RegistryFunctions.Regkind.LocalMachine, sRegPath, "DisplayName", out sRegEntry64))
                 {
                     oInstalled.sMSDisplayName = sRegEntry64;
                 }
-                if (RegistryFunctions.GetRegVal64(RegistryFunctions.Regkind.LocalMachine, sInstallPath, "DisplayVersion", out sRegEntry64))
+                if (RegistryFunctions.GetRegVal64(RegistryFunctions.Regkind.LocalMachine, sRegPath, "DisplayVersion", out sRegEntry64))
                 {
                     oInstalled.sCSPgmVersion = oInstalled.sMSDisplayVersion = sRegEntry64;
                 }
-                if (RegistryFunctions.GetRegVal64(RegistryFunctions.Regkind.LocalMachine, sInstallPath, "InstallDate", out sRegEntry64))
+                if (RegistryFunctions.GetRegVal64(RegistryFunctions.Regkind.LocalMachine, sRegPath, "InstallDate", out sRegEntry64))
                 {
                     oInstalled.sMSInstallDate = sRegEntry64;
                 }
-                if (RegistryFunctions.GetRegVal64(RegistryFunctions.Regkind.LocalMachine, sInstallPath, "InstallLocation", out sRegEntry64))
+                if (RegistryFunctions.GetRegVal64(RegistryFunctions.Regkind.LocalMachine, sRegPath, "InstallLocation", out sRegEntry64))
                 {
                     if (sRegEntry64.Length > 0) oInstalled.sMSInstallLocation = sRegEntry64.TrimEnd('\\', '/');
                     else oInstalled.sMSInstallLocation = "";
@@ -744,45 +740,45 @@ namespace _CommonInfo
             else return true;
         }
 
-        private static bool GetInstalledObjectProperties(InstalledObject oInstalled, string sExecutableName)
+        private static bool GetInstalledObjectProperties(InstalledObject oInstalled, string sDisplayName)
         {
-            string sInstallPath, sRegEntry;
+            string sRegPath, sRegEntry;
 
-            sInstallPath = "Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\" + oInstalled.sMSGuid;
-            if (sInstallPath != "")
+            sRegPath = "Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\" + oInstalled.sMSGuid;
+            if (sRegPath != "")
             {
-                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sInstallPath, "QuietUninstallString", out sRegEntry))
+                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sRegPath, "QuietUninstallString", out sRegEntry))
                 {
                     oInstalled.sMSUninstallString = sRegEntry.ToLower().Contains("msiexec.exe") ? sRegEntry.ToLower() : sRegEntry;
                 }
-                else if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sInstallPath, "UninstallString", out sRegEntry))
+                else if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sRegPath, "UninstallString", out sRegEntry))
                 {
                     oInstalled.sMSUninstallString = sRegEntry.ToLower().Contains("msiexec.exe") ? sRegEntry.ToLower() : sRegEntry;
                 }
-                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sInstallPath, "DisplayName", out sRegEntry))
+                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sRegPath, "DisplayName", out sRegEntry))
                 {
                     oInstalled.sMSDisplayName = sRegEntry;
                 }
-                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sInstallPath, "DisplayVersion", out sRegEntry))
+                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sRegPath, "DisplayVersion", out sRegEntry))
                 {
                     oInstalled.sCSPgmVersion = oInstalled.sMSDisplayVersion = sRegEntry;
                 }
-                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sInstallPath, "InstallDate", out sRegEntry))
+                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sRegPath, "InstallDate", out sRegEntry))
                 {
                     oInstalled.sMSInstallDate = sRegEntry;
                 }
-                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sInstallPath, "InstallLocation", out sRegEntry))
+                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sRegPath, "InstallLocation", out sRegEntry))
                 {
                     if (sRegEntry.Length > 0) oInstalled.sMSInstallLocation = sRegEntry.TrimEnd('\\', '/');
                     else oInstalled.sMSInstallLocation = "";
                 }
                 int nRegVal;
-                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sInstallPath, "VersionMajor", out nRegVal))
+                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sRegPath, "VersionMajor", out nRegVal))
                 {
-                    oInstalled.majorVerson = nRegVal;
+                    oInstalled.majorVersion = nRegVal;
                 }
             
-                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sInstallPath, "VersionMinor", out nRegVal))
+                if (RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, sRegPath, "VersionMinor", out nRegVal))
                 {
                     oInstalled.minorVersion = nRegVal;
                 }
@@ -1212,14 +1208,6 @@ namespace _CommonInfo
                 try
                 {
                     OperatingSystem os = Environment.OSVersion;
-                    Version vs = os.Version;
-                    Version ve = Environment.Version;
-
-
-                    string s1 = Environment.UserName;
-                    string s2 = Environment.MachineName;
-
-                    string s0 = os.ServicePack;
 
                     OSVERSIONINFOEX vInfoEx = new OSVERSIONINFOEX();
                     vInfoEx.OSVersionInfoSize = Marshal.SizeOf(vInfoEx);
@@ -1483,10 +1471,10 @@ namespace _CommonInfo
                 {
                     string RegPath = @"Software\Microsoft\Internet Explorer";
                     string RegKey = "Version";
-                    string nRegVal;
-                    RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, RegPath, RegKey, out nRegVal);
-                    sVersion = nRegVal;
-                    string[] arrVers = nRegVal.Split('.');
+                    string sRegVal;
+                    RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, RegPath, RegKey, out sRegVal);
+                    sVersion = sRegVal;
+                    string[] arrVers = sRegVal.Split('.');
                     if (arrVers.GetLength(0) >= 2)
                     {
                         majorVersion = Convert.ToInt32(arrVers[0]);
@@ -1585,13 +1573,13 @@ namespace _CommonInfo
                 {
                     string RegPath = @"Software\Microsoft\DataAccess";
                     string RegKey = "FullInstallVer";
-                    string nRegVal;
-                    bool nResult;
-                    nResult = RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, RegPath, RegKey, out nRegVal);
-                    if (nResult)
+                    string sRegVal;
+                    bool blResult;
+                    blResult = RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, RegPath, RegKey, out sRegVal);
+                    if (blResult)
                     {
-                        sVersion = nRegVal;
-                        string[] arrVers = nRegVal.Split('.');
+                        sVersion = sRegVal;
+                        string[] arrVers = sRegVal.Split('.');
                         if (arrVers.GetLength(0) >= 2)
                         {
                             majorVersion = Convert.ToInt32(arrVers[0]);
@@ -1639,12 +1627,12 @@ namespace _CommonInfo
                 {
                     string RegPath = @"Software\Microsoft\Microsoft SQL Server";
                     string RegKey = "InstalledInstances";
-                    string[] nRegVal;
-                    bool nResult;
-                    nResult = RegistryFunctions.GetRegMultiSz(RegistryFunctions.Regkind.LocalMachine, RegPath, RegKey, out nRegVal);
-                    if (nResult)
+                    string[] sRegVals;
+                    bool blResult;
+                    blResult = RegistryFunctions.GetRegMultiSz(RegistryFunctions.Regkind.LocalMachine, RegPath, RegKey, out sRegVals);
+                    if (blResult)
                     {
-                        sVersionString = nRegVal[0]; // Take the first installed instance
+                        sVersionString = sRegVals[0]; // Take the first installed instance
                         return true;
                     }
                     return false;
@@ -3181,13 +3169,11 @@ namespace _CommonInfo
 
             private bool IsInstalledCMData()
             {
-                string sGuid;
                 InstallableObject oI;
                 for (int i = 0; i < cfg.installablePrograms.Count; i++)
                 {
                     oI = cfg.installablePrograms[i];
-                    sGuid = oI.sInternalName;
-                    if (sGuid == "CASEMonitorDataServer")
+                    if (oI.sInternalName == "CASEMonitorDataServer")
                     {
                         // We need the correct version of CASE-Monitor in order to determine the version of DataServer
                         string RegPath = @"Software\Talnodor\CASE\CASE-Monitor";
@@ -3294,11 +3280,11 @@ namespace _CommonInfo
 
             private bool CheckInstalledCorelDraw()
             {
-                string InfoQk = "Software\\Corel";
+                string RegPath = "Software\\Corel";
                 string[] subKeyList;
                 string subKey = "";
                 bool bResult = false;
-                bResult = RegistryFunctions.EnumSubKeys(RegistryFunctions.Regkind.LocalMachine, InfoQk, out subKeyList);
+                bResult = RegistryFunctions.EnumSubKeys(RegistryFunctions.Regkind.LocalMachine, RegPath, out subKeyList);
                 if (bResult)
                 {
                     bResult = false;
@@ -3318,10 +3304,10 @@ namespace _CommonInfo
                 }
                 if (!bResult) return false;
 
-                InfoQk = System.IO.Path.Combine(InfoQk, subKey);
+                RegPath = System.IO.Path.Combine(RegPath, subKey);
 
                 string subKey2 = "";
-                bResult = RegistryFunctions.EnumSubKeys(RegistryFunctions.Regkind.LocalMachine, InfoQk, out sCorelVersions);
+                bResult = RegistryFunctions.EnumSubKeys(RegistryFunctions.Regkind.LocalMachine, RegPath, out sCorelVersions);
                 if (bResult)
                 {
                     int n = sCorelVersions.GetLength(0);
@@ -3342,8 +3328,8 @@ namespace _CommonInfo
                             catch { }
                             corelDrawVersion = j;
                         }
-                        string newInfoQk = System.IO.Path.Combine(InfoQk, subKey2);
-                        bResult = RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, newInfoQk, "ConfigDir", out sCorelInstallPath);
+                        string newRegPath = System.IO.Path.Combine(RegPath, subKey2);
+                        bResult = RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, newRegPath, "ConfigDir", out sCorelInstallPath);
                         if (sCorelInstallPath != null && sCorelInstallPath.Length > 0)
                         {
                             sMacroDir = sCorelInstallPath.Replace(@"Config", @"Draw\GMS");
@@ -3409,8 +3395,8 @@ namespace _CommonInfo
                             catch { }
                             corelDrawVersion = j;
                         }
-                        string newInfoQk = System.IO.Path.Combine(Path64, subKey2);
-                        bResult = RegistryFunctions.GetRegVal64(RegistryFunctions.Regkind.LocalMachine, newInfoQk, "ConfigDir", out sCorelInstallPath);
+                        string newRegPath = System.IO.Path.Combine(Path64, subKey2);
+                        bResult = RegistryFunctions.GetRegVal64(RegistryFunctions.Regkind.LocalMachine, newRegPath, "ConfigDir", out sCorelInstallPath);
                         if (sCorelInstallPath != null && sCorelInstallPath.Length > 0)
                         {
                             sMacroDir = sCorelInstallPath.Replace(@"Config", @"Draw\GMS");
@@ -3546,7 +3532,7 @@ namespace _CommonInfo
 	        {
 		        string RegPath;
 		        string RegVal;
-		        string nRegVal;
+		        string sRegVal;
 		        bool blVal;
 		        int	n;
 		        try
@@ -3570,8 +3556,8 @@ namespace _CommonInfo
 		        {
 			        RegPath			= @"Hardware\Description\System\CentralProcessor\0";
 			        RegVal			= "ProcessorNameString";
-			        blVal			= RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, RegPath, RegVal, out nRegVal);
-			        if (blVal) processorName = nRegVal; else processorName = "";
+			        blVal			= RegistryFunctions.GetRegVal(RegistryFunctions.Regkind.LocalMachine, RegPath, RegVal, out sRegVal);
+			        if (blVal) processorName = sRegVal; else processorName = "";
 		        }
 		        catch (Exception)
 		        {

@@ -720,8 +720,7 @@ namespace _ConfigFile
                             profileItem.isPreselected = (node.InnerText == "yes");
                             break;
                         case "ProfileFeature":
-                            string featureName = node.InnerText;
-                            profileItem.profileFeatureList.Add(featureName);
+                            profileItem.profileFeatureList.Add(node.InnerText);
                             break;
                         case "#comment":
                             break;
@@ -1013,7 +1012,7 @@ namespace _ConfigFile
                     }
                     // get the names of all national languages of this project.
                     // Use a temp directory as a source. Here e.g. "D:\Temp\national translations\utility22\_translations"
-                    // This directory is - in the main function of the Installer, which uses ConfigFilClass as a parameter, 
+                    // This directory is - in the main function of the Installer, which uses ConfigFileClass as a parameter, 
                     // prepared by the eraser tool and must exist.
                     string tempPath = Path.GetTempPath();
                     string srcDir = Path.Combine(tempPath, @"national translations");
@@ -1221,7 +1220,7 @@ namespace _ConfigFile
                     {
                         for (int j = 0; j < installable.commonPgmList.Count; j++)
                         {
-                            string pgmName = installable.commonPgmList[j] as string;
+                            string pgmName = installable.commonPgmList[j];
                             if (GetInstallableObjectFromInternalName(pgmName) == null)
                             {
                                 Helper.Show("Configuration-file, Features: unknown Common Program: " +
@@ -1328,7 +1327,7 @@ namespace _ConfigFile
         {
             for (int i = 0; i < knownLaunchConditions.Count; i++)
             {
-                LaunchCondition launchCondition = knownLaunchConditions[i] as LaunchCondition;
+                LaunchCondition launchCondition = knownLaunchConditions[i];
                 if (sInternalName == launchCondition.sInternalName)
                     return i;
             }
@@ -1344,7 +1343,7 @@ namespace _ConfigFile
         {
             for (int i = 0; i < knownCommonPrograms.Count; i++)
             {
-                InstallableObject installable = knownCommonPrograms[i] as InstallableObject;
+                InstallableObject installable = knownCommonPrograms[i];
                 if (sInternalName == installable.sInternalName)
                     return true;
             }

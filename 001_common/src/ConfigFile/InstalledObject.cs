@@ -8,7 +8,7 @@ namespace _ConfigFile {
         public string sMSInstallDate;
         public string sMSInstallLocation;
         public string sMSUninstallString;
-        public int majorVerson;
+        public int majorVersion;
         public int minorVersion;
 
         public string sCSPgmVersion;
@@ -23,7 +23,7 @@ namespace _ConfigFile {
             sMSInstallDate = "";
             sMSInstallLocation = "";
             sMSUninstallString = "";
-            majorVerson = -1;
+            majorVersion = -1;
             minorVersion = -1;
 
             sCSPgmVersion = "";
