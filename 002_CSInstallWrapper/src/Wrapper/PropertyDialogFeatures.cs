@@ -245,8 +245,8 @@ namespace _CSInstallWrapper
             if (w.cfg.installationType == _ConfigFile.ConfigFileClass.InstallationType.standalone &&
                 w.cfg.standaloneType == _ConfigFile.ConfigFileClass.StandaloneType.CASEBasic)
             {
-                bool selectedCaseExplorerIsNotPresent = false;
-                bool selectedCaseExplorerCasesunIsNotPresent = false;
+                bool blCheckAllConditions = false;
+                bool blInstallCASESun = false;
                 foreach (_ConfigFile.InstallableObject obj in w.installTasks)
                 {
                     if (obj.sRegistryName != "CASE-Components" &&
@@ -255,14 +255,14 @@ namespace _CSInstallWrapper
                                 obj.sRegistryName != "CASE-Drives"
                         )
                     {
-                        selectedCaseExplorerIsNotPresent = true;
+                        blCheckAllConditions = true;
                     }
                     if (obj.sRegistryName == "CASE-Sun")
                     {
-                        selectedCaseExplorerCasesunIsNotPresent = true;
+                        blInstallCASESun = true;
                     }
                 }
-                if (!w.CheckLaunchConditions(selectedCaseExplorerIsNotPresent, selectedCaseExplorerCasesunIsNotPresent))
+                if (!w.CheckLaunchConditions(blCheckAllConditions, blInstallCASESun))
                 {
                     w.errorCondition = Wrapper.ErrorCondition.launchCondition;
                     w.AbortProcedure();

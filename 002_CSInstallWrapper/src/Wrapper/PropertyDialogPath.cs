@@ -350,7 +350,7 @@ namespace _CSInstallWrapper
 			string sKey="";
 			string sKeyName="";
 
-			string sRegKey;
+			string sEmptyMdb;
 
 			if(!CheckRunningCSPrograms())
 			{
@@ -463,9 +463,9 @@ namespace _CSInstallWrapper
 
 					if(!File.Exists(sMdb))
 					{
-						sRegKey = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(w.sConfigFilePath),"data\\EmptyRepository.mdb");
-						if(File.Exists(sRegKey))
-							File.Copy(sRegKey,sMdb,true);
+						sEmptyMdb = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(w.sConfigFilePath),"data\\EmptyRepository.mdb");
+						if(File.Exists(sEmptyMdb))
+							File.Copy(sEmptyMdb,sMdb,true);
 					}
 
 					sKey = "Software\\Talnodor\\CASE";

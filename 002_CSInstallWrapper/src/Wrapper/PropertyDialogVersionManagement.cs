@@ -366,7 +366,7 @@ namespace _CSInstallWrapper
             RadioButton rbKeepThis, rbRemoveThis, rbInstallThis;
             Panel panelThis;
 
-            bool blErrorMoreThanOneCheck = false;
+            bool blErrorNoCheck = false;
             for (int i = 0; i < iListCount; i++)
             {
                 panelThis = versionList[i];
@@ -390,11 +390,11 @@ namespace _CSInstallWrapper
                 if (!rbKeepThis.Checked && !rbRemoveThis.Checked && !rbInstallThis.Checked)
                 {
                     if (iListCount < 2 || !((i == 0 || i == 1) && (string)versionList[0].Tag == (string)versionList[1].Tag))
-                        blErrorMoreThanOneCheck = true;
+                        blErrorNoCheck = true;
                 }
             }
 
-            if (!blErrorMoreThanOneCheck)
+            if (!blErrorNoCheck)
             {
 
                 // fist clear all the lists
@@ -481,7 +481,7 @@ namespace _CSInstallWrapper
                 }
             }
 
-            if (blErrorMoreThanOneCheck)
+            if (blErrorNoCheck)
             {
                 // Hinweis anzeigen das bei allen Versionen irgendwas ausgewählt werden muss.
                 Helper.Show(WrapperTexts.IDS_DECISION_FOR_EVERY_VERSION);

@@ -16,7 +16,7 @@ namespace _CSInstallWrapper
 {
     public partial class Wrapper : Form, _HelperDll.ILogger 
     {
-        public bool CheckLaunchConditions(bool blCheckAllConditions, bool blIntallCASESun = false)
+        public bool CheckLaunchConditions(bool blCheckAllConditions, bool blInstallCASESun = false)
         {
             bool blWin8Possible = true;
             for (int i = 0; i < cfg.knownLaunchConditions.Count; i++)
@@ -212,7 +212,7 @@ namespace _CSInstallWrapper
                         }
                         break;
                     case "IIS6":
-                        if (commonInfo.iisInfoClass.iisInstalled == false && !(cfg.installationType == ConfigFileClass.InstallationType.standalone && blIntallCASESun == false))
+                        if (commonInfo.iisInfoClass.iisInstalled == false && !(cfg.installationType == ConfigFileClass.InstallationType.standalone && blInstallCASESun == false))
                         {
                             DialogResult result = Helper.Show(WrapperTexts.IDS_IIS_REQUIRED.Replace("CASE Engine","CASE Sun"), "", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                             if (result != DialogResult.Yes && result != DialogResult.OK)

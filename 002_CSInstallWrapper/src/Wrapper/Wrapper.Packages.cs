@@ -41,16 +41,16 @@ namespace _CSInstallWrapper
             regPath = "Software\\Talnodor\\CASE";
             _HelperDll.RegistryFunctions.DeleteSubKey(baseKey, regPath, "_CASE-Package");
             regPath = "Software\\Talnodor\\CASE\\_CASE-Package";
-            List<string> lKeytsWithinPackage = new List<string>();
+            List<string> lKeysWithinPackage = new List<string>();
             versions = null;
             _HelperDll.RegistryFunctions.EnumSubKeys(baseKey, regPath, out versions);
             if (versions != null)
             {
-                lKeytsWithinPackage.AddRange(versions);
+                lKeysWithinPackage.AddRange(versions);
             }
             foreach (var sP in probablyToDelete)
             {
-                DeletePackageReference(sP, lKeytsWithinPackage);
+                DeletePackageReference(sP, lKeysWithinPackage);
             }
         }
         public bool UpdateRegistryAfterUninstallStandalone(_ConfigFile.InstallableObject oI, bool doRegistryOnly)
@@ -61,13 +61,13 @@ namespace _CSInstallWrapper
                 string prefix = "LicenceTransferTool_";
                 if (oI.sInternalName.StartsWith(prefix))
                 {
-                    string sMachineTitle = oI.sInternalName.Substring(prefix.Length);
+                    string sLicenseVersion = oI.sInternalName.Substring(prefix.Length);
                     regPath = "Software\\Talnodor\\CASE";
                     if (oI.isTool)
                     {
                         regPath = Path.Combine(regPath, "Tools");
                     }
-                    DeleteKeyFromRegistry(oI.sPackageVersion, regPath, oI.sRegistryName, sMachineTitle, doRegistryOnly);
+                    DeleteKeyFromRegistry(oI.sPackageVersion, regPath, oI.sRegistryName, sLicenseVersion, doRegistryOnly);
                 }
                 regPath = "Software\\Talnodor\\CASE";
                 _HelperDll.RegistryFunctions.DeleteSubKey(_HelperDll.RegistryFunctions.Regkind.LocalMachine, regPath, "Tools");
@@ -488,18 +488,18 @@ namespace _CSInstallWrapper
             subKeys = null;
             if (_HelperDll.RegistryFunctions.EnumSubKeys(baseKey, regPath, out subKeys))
             {
-                foreach (var version in subKeys)
+                foreach (var sRegistryName in subKeys)
                 {
-                    if (version.ToLower()== "_case-package")
+                    if (sRegistryName.ToLower()== "_case-package")
                     {
                         continue;
                     }
-                    if (version.ToLower()== "tools")
+                    if (sRegistryName.ToLower()== "tools")
                     {
                         continue;
                     }
                     string[] subs = null;
-                    string sN = Path.Combine(regPath, version);
+                    string sN = Path.Combine(regPath, sRegistryName);
                     _HelperDll.RegistryFunctions.EnumSubKeys(baseKey, sN, out subs);
                     foreach (string sub in subs)
                     {
@@ -585,26 +585,26 @@ namespace _CSInstallWrapper
                 }
                 if (_HelperDll.RegistryFunctions.EnumSubKeys(baseKey, regPath, out subKeys))
                 {
-                    foreach (var version in subKeys)
+                    foreach (var sRegistryName in subKeys)
                     {
-                        if (version.ToLower()== "_case-package")
+                        if (sRegistryName.ToLower()== "_case-package")
                         {
                             continue;
                         }
-                        if (version.ToLower()== "tools")
+                        if (sRegistryName.ToLower()== "tools")
                         {
                             continue;
                         }
-                        if (version.ToLower()== "novavport")
+                        if (sRegistryName.ToLower()== "novavport")
                         {
                             continue;
                         }
-                        if (version.ToLower().StartsWith("virtualport"))
+                        if (sRegistryName.ToLower().StartsWith("virtualport"))
                         {
                             continue;
                         }
                         string[] subs1=null;
-                        string sN = Path.Combine(regPath, version);
+                        string sN = Path.Combine(regPath, sRegistryName);
                         _HelperDll.RegistryFunctions.EnumSubKeys(baseKey, sN, out subs1);
                         foreach (string sub in subs1)
                         {

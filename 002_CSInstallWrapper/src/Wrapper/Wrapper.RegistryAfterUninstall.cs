@@ -557,7 +557,7 @@ namespace _CSInstallWrapper
                             }
                             else
                             {
-                                //alte lateIbs
+                                //old version without package versions
                                 if (s == sSubKey)
                                 {
                                     keysToDelete.Add(s);

@@ -21,13 +21,13 @@ namespace _CSInstallWrapper
 	public partial class Wrapper : System.Windows.Forms.Form, ILogger
 	{
 		public ConfigFileClass cfg;                             // Main configuration
-		public string sCaseSuiteFolder;                         // Current CNAME folder
+		public string sCaseSuiteFolder;                         // Current CD folder
 		public ErrorCondition errorCondition;
 		public FallbackCondition fallbackCondition;
 		public bool blShowHelpOnly;
 		public bool blSkipBonjour;
 		public bool blWaitingBeforeBACstackService;
-		public string sWrapperFolder;                           // Case wrapper CNAME folder
+		public string sWrapperFolder;                           // Case wrapper CD folder
 		public bool bDebugging;
 		public bool bDebuggingExt;
 		public string sComputerUICulture;                       // The UICulture of the computer
