@@ -30,7 +30,7 @@ namespace _CSInstallWrapper
 
         public override bool OnPageActivate()
         {
-            ps.ShowButtons(14);
+            ps.ShowButtons((int)PropertySheet.Buttons.btBACK | (int)PropertySheet.Buttons.btNEXT | (int)PropertySheet.Buttons.btCANCEL);
             labelTitle1.Text = WrapperTexts.IDS_CONFIRM;
 
             string actPgmVersion = "";

@@ -130,9 +130,7 @@ namespace _CSInstallWrapper
                 }
             }
 
-			string s1 = WrapperTexts.IDS_LABEL_THANKS;
-			string s2 = w.cfg.sInstallationTitle;
-			labelThanks.Text = string.Format(s1,s2);
+			labelThanks.Text = string.Format(WrapperTexts.IDS_LABEL_THANKS, w.cfg.sInstallationTitle);
 
 			if(w.needsDelayedReboot) {
 				labelReboot.Visible = true;
@@ -298,9 +296,8 @@ namespace _CSInstallWrapper
 				pro.StartInfo.CreateNoWindow = true;
 				pro.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 
-                string cmd = "/RESTART";
 				pro.StartInfo.FileName = "IISReset";
-				pro.StartInfo.Arguments = cmd;
+				pro.StartInfo.Arguments = "/RESTART";
 
 				System.Environment.CurrentDirectory = Application.StartupPath;
 
@@ -983,7 +980,7 @@ namespace _CSInstallWrapper
             }  catch {
 			}
 
-            ps.ShowButtons(16);
+            ps.ShowButtons(PropertySheet.PSWIZB_FINISH);
 
 			return true;
 		}
@@ -1086,19 +1083,19 @@ namespace _CSInstallWrapper
 			SecurityIdentifier si = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
 
 			DirectoryInfo di = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles), @"Microsoft Shared\VBA\VBA6"));
-			DirectorySecurity path3Security = di.GetAccessControl();
-            path3Security.AddAccessRule(new FileSystemAccessRule(si,
+			DirectorySecurity directorySecurity = di.GetAccessControl();
+            directorySecurity.AddAccessRule(new FileSystemAccessRule(si,
                 FileSystemRights.ReadAndExecute,
                 AccessControlType.Allow));
 
-			di.SetAccessControl(path3Security);
+			di.SetAccessControl(directorySecurity);
 
 			FileInfo fi = new FileInfo(GetVBE6DLLPath());
-			FileSecurity pathSecurity = fi.GetAccessControl();
-			pathSecurity.AddAccessRule(new FileSystemAccessRule(si, 
+			FileSecurity fileSecurity = fi.GetAccessControl();
+			fileSecurity.AddAccessRule(new FileSystemAccessRule(si, 
 				FileSystemRights.ReadAndExecute,
                 AccessControlType.Allow));
-			fi.SetAccessControl(pathSecurity);
+			fi.SetAccessControl(fileSecurity);
 		}
 		private bool AddFullControlRightsToFolder(string strPath) {
 			try {

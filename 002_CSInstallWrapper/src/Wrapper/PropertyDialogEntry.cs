@@ -447,8 +447,7 @@ namespace _CSInstallWrapper
                     SetComboLanguageInfo();
                 }
             }
-            string s = WrapperTexts.IDS_INSTALLING_CASESUITE;
-            w.m_sCaption = String.Format(s, w.cfg.sInstallationTitle);
+            w.m_sCaption = String.Format(WrapperTexts.IDS_INSTALLING_CASESUITE, w.cfg.sInstallationTitle);
             w.Text = w.m_sCaption;
 
             if (w.cfg.installationType != _ConfigFile.ConfigFileClass.InstallationType.standalone ||

@@ -81,7 +81,7 @@ namespace _CSInstallWrapper
 
     public override bool OnPageActivate()
     {
-      ps.ShowButtons(2 + 4 + 8);
+      ps.ShowButtons((int)PropertySheet.Buttons.btBACK | (int)PropertySheet.Buttons.btNEXT | (int)PropertySheet.Buttons.btCANCEL);
       if (w.cfg.installationType == ConfigFileClass.InstallationType.ibtReadyToUse)
         labelTitle1.Text = WrapperTexts.IDS_INSTALLING.Replace("CASE Suite", w.cfg.sInstallationTitle);
       else
@@ -96,7 +96,7 @@ namespace _CSInstallWrapper
       catch
       { }
 
-      ps.ShowButtons(8);
+      ps.ShowButtons((int)PropertySheet.Buttons.btCANCEL);
 
       listViewCase.Clear();
       listViewCase.View = View.Details;
@@ -282,7 +282,7 @@ namespace _CSInstallWrapper
             {
               listViewCase.Items[idxSel].SubItems[1].BackColor = Color.LightGreen;
               w.UpdateRegistryAfterInstall(oInstallable);
-              expectedTotalTime += ((double)oInstallable.installTime * w.commonInfo.systemInfoClass.powerFactor);
+              expectedTotalTime += (oInstallable.installTime * w.commonInfo.systemInfoClass.powerFactor);
             }
             else
             {
@@ -320,7 +320,7 @@ namespace _CSInstallWrapper
       progressBarSingle.Visible = false;
       progressBarTotal.Visible = false;
 
-      ps.ShowButtons(4);
+      ps.ShowButtons((int)PropertySheet.Buttons.btNEXT);
 
       if (w.nErrorsInstall == 0)
       {
@@ -956,7 +956,7 @@ namespace _CSInstallWrapper
       xmlw.WriteEndElement();
       for (int i = 0; i < w.cfg.installablePrograms.Count; i++)
       {
-        oInstallable = (InstallableObject)w.cfg.installablePrograms[i];
+        oInstallable = w.cfg.installablePrograms[i];
         if (oInstallable.isSelected)
         {
           xmlw.WriteStartElement("Program");

@@ -97,9 +97,9 @@ namespace _CSInstallWrapper
 		public override bool OnPageActivate()
 		{
 			if(Parameters.Silent)
-				ps.ShowButtons(12);
+				ps.ShowButtons((int)PropertySheet.Buttons.btNEXT | (int)PropertySheet.Buttons.btCANCEL);
 			else
-				ps.ShowButtons(14);
+				ps.ShowButtons((int)PropertySheet.Buttons.btBACK | (int)PropertySheet.Buttons.btNEXT | (int)PropertySheet.Buttons.btCANCEL);
 
 			if(Parameters.Silent)
 			{

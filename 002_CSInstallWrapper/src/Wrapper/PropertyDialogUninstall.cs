@@ -41,7 +41,7 @@ namespace _CSInstallWrapper
 
 		public override bool OnPageActivate()
 		{
-			ps.ShowButtons(8);
+			ps.ShowButtons((int)PropertySheet.Buttons.btCANCEL);
 			labelTitle1.Text = WrapperTexts.IDS_UNINSTALL;
 			bInterrupted = false;
 			labelPleaseWait.Visible = false;
@@ -99,7 +99,7 @@ namespace _CSInstallWrapper
 			}
 			w.UpdateRegistryAfterUninstallSuiteAll();
 
-			ps.ShowButtons(4);
+			ps.ShowButtons((int)PropertySheet.Buttons.btNEXT);
 			if (w.nErrorsUninstall == 0)
 				ps.PressButton(PropertySheet.Buttons.btNEXT);
 			return true;

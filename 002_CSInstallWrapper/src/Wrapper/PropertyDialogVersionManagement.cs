@@ -98,7 +98,7 @@ namespace _CSInstallWrapper
                 int iCount;
 				bool blChangeName = false;
 
-                ps.ShowButtons(14);
+                ps.ShowButtons((int)PropertySheet.Buttons.btBACK | (int)PropertySheet.Buttons.btNEXT | (int)PropertySheet.Buttons.btCANCEL);
 
 				labelTitle1.Text = WrapperTexts.IDS_ASK_UNINSTALL_OLDER_VERSIONS;
 
